@@ -1,0 +1,181 @@
+using System;
+using System.Windows.Forms;
+using System.IO;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using System.Threading;
+using AlneTia.ALMEVIKControl;
+using AlneTia.DorbeRex.DALROVEL.Properties;
+
+namespace AlneTia.DorbeRex.DALROVEL
+{
+    public class StartupCtrl
+    {
+        //二重起動防止用定数
+        private const string _appConstName = "DenNoSin_RC_APP";
+        private const string settingConstName = "RemSet";
+
+        //多重起動防止用
+        private Mutex _mutex;
+
+        public StartupCtrl()
+        {
+        }
+
+
+        public bool StartupRequest()
+        {
+            //設定AP起動チェック
+            if (ExistsSettingAP())
+            {
+                //設定APが起動している場合は、メインモジュールを起動して終了する
+
+                string parentPath;
+                Process parentProcess;
+                try
+                {
+                    parentPath = ConfigInfo.GetDenMainModulePath();
+
+                    parentProcess = new Process();
+                    parentProcess.StartInfo.FileName = parentPath;
+                    parentProcess.StartInfo.WorkingDirectory = System.IO.Path.GetDirectoryName(parentPath);
+                    parentProcess.Start();
+                }
+                catch (Exception)
+                {
+                }
+                return false;
+
+            }
+
+            //Mutex処理
+            try
+            {
+                _mutex = new System.Threading.Mutex(false, _appConstName);
+            }
+            catch
+            {
+                //Mutexの生成に失敗した場合
+                _mutex = null;
+                return false;
+            }
+
+            //mutexの所有権を要求する
+            //既にMutexの所有権を得ている場合は、ここではロックされない
+            if (_mutex.WaitOne(0, false))
+            {
+                //Mutex確保成功
+                return true;
+            }
+
+            //現在起動しているプロセスを取得
+            Process prevProcess = GetPreviousProcess();
+            if (prevProcess != null)
+            {
+                //アクティブにする
+                LegacyTool.SetActivateWindow(prevProcess.MainWindowHandle);
+            }
+            else
+            {
+                //プロセスが見つからない場合
+                //メッセージを表示して、終了だけ行う
+                String strMsg = "リモコンはすでに起動されています。";
+                ALMEVIKUtils.ConfirmMessageBox(null, Resources.strAppTitle, strMsg, 0, Resources.strErrHelp);
+            }
+            
+            _mutex.Close();
+
+            return false;
+        }
+
+        public void AppClose()
+        {
+            if (_mutex!=null)
+            {
+                _mutex.ReleaseMutex();
+                _mutex.Close();
+                _mutex = null;
+            }
+        }
+
+        /// <summary>
+        /// 現在のプロセスと同一パスのプロセスを1つ取得する
+        /// </summary>
+        /// <returns>同一パスのプロセスが発見された場合はそのプロセスを戻す。発見できない場合null</returns>
+        public static Process GetPreviousProcess()
+        {
+            //現在のプロセスを取得
+            Process me = Process.GetCurrentProcess();
+            //同じ名前・同一ファイルのプロセスを取得
+            Process[] ps = Process.GetProcessesByName(me.ProcessName);
+
+            //自分自身以外で、同じパスのプロセスを探す
+            foreach (Process p in ps)
+            {
+                if (p.Id != me.Id)  //プロセスが違う
+                {
+                    //同じファイルなら1つだけ返す
+                    if (String.Compare(p.MainModule.FileName, me.MainModule.FileName, true) == 0)   //大文字・小文字区別しない
+                    {
+                        return p;
+                    }
+                }
+            }
+            //見つからなかった
+            return null;
+        }
+
+        /// <summary>
+        /// 設定APが起動しているかどうかのチェック
+        /// </summary>
+        /// <returns>起動している場合TRUE</returns>
+        private bool ExistsSettingAP()
+        {
+            bool isExist = false;
+            try
+            {
+                System.Threading.Mutex.OpenExisting(settingConstName);
+                isExist = true;
+            }
+            catch (Exception)
+            {
+                isExist = false;
+            }
+
+            return isExist;
+        }
+    }
+
+    public class LegacyTool
+    {
+        //定数
+        private const int SW_RESTORE = 9;
+
+        //API宣言
+        [DllImport("user32.dll")]
+        private static extern bool SetForegroundWindow(IntPtr hWnd);
+        [DllImport("user32.dll")]
+        private static extern bool ShowWindowAsync(IntPtr hWnd, int nCmdShow);
+        [DllImport("user32.dll")]
+        private static extern bool IsIconic(IntPtr hWnd);
+
+        /// <summary>
+        /// 指定したウィンドウハンドルのウィンドウをアクティブにする
+        /// </summary>
+        /// <param name="hWnd">アクティブにするウィンドウのハンドル</param>
+        public static void SetActivateWindow(IntPtr hWnd)
+        {
+            //最小化されているかどうか調べる
+            if (IsIconic(hWnd))
+            {
+                //元のサイズに戻す
+                ShowWindowAsync(hWnd, SW_RESTORE);
+            }
+
+            //ウィンドウをアクティブにする
+            SetForegroundWindow(hWnd);
+        }
+
+    }
+
+}

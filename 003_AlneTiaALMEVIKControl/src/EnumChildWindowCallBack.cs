@@ -1,0 +1,6 @@
+using System;
+
+/// <summary>
+/// Callback signature for enumerating child windows; returning false stops the enumeration.
+/// </summary>
+public delegate bool EnumChildWindowCallBack(IntPtr hwnd, IntPtr lParam);
