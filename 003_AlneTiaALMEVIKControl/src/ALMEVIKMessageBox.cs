@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml;
 using AlneTia.DenUtil;
-using AlneTia.Misc;
 
 namespace AlneTia.ALMEVIKControl
 {
@@ -280,7 +279,7 @@ namespace AlneTia.ALMEVIKControl
                 string readoutText = "";
                 // With scan sound disabled, readoutText stays empty, and the StartAnnounceMsg2
                 // path still announces that empty string.
-                if (apControl.SCANSOUNDENABLE)
+                if (apControl.ScanSoundEnable)
                 {
                     if (apControl.PerformReadout)
                     {

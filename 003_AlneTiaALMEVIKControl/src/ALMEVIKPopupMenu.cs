@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Xml;
 using System.Xml.XPath;
 using AlneTia.DenUtil;
-using AlneTia.Misc;
 using System.Collections.Generic;
 
 namespace AlneTia.ALMEVIKControl
@@ -537,7 +536,7 @@ namespace AlneTia.ALMEVIKControl
 			{
 				// The decided command is read before Items.Clear, because GetDecidedCommand
 				// returns null once Items is empty. It is null when nothing was chosen.
-				PopupMenuEventArgs e = new PopupMenuEventArgs(GetDecidedCommand());
+				PopupMenuEventArgs e = new PopupMenuEventArgs(this, null, GetDecidedCommand());
 				ScanEnd(this, e);
 			}
 			this.Items.Clear();
@@ -724,28 +723,6 @@ namespace AlneTia.ALMEVIKControl
         {
             get { return scanout; }
             set { scanout = value; }
-        }
-    }
-
-    /// <summary>
-    /// Carries the chosen item's Commands node to ScanEnd handlers, or null when the menu closed
-    /// without a choice.
-    /// </summary>
-    public class PopupMenuEventArgs : EventArgs
-    {
-        protected XmlNode commands;
-
-        public PopupMenuEventArgs(XmlNode commands)
-        {
-            this.commands = commands;
-        }
-
-        public XmlNode Commands
-        {
-            get
-            {
-                return commands;
-            }
         }
     }
 }

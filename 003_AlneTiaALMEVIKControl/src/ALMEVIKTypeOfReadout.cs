@@ -1,4 +1,3 @@
-using Den.Dnd;
 using System.Windows.Forms;
 using System.Security.Permissions;
 
