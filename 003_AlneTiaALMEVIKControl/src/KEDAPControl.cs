@@ -39,11 +39,6 @@ namespace AlneTia.ALMEVIKControl
         public event EventHandler ChangeInputPanel;
         public event EventHandler NotifyPressingSwEvent;
 
-        public KEDAPControl()
-        {
-            useGazeInputDevice = ALMEVIKUtils.GetApplicationPropertyString("UseGazeInputDevice") == "true";
-        }
-
         /// <summary>スキャン音を使うか</summary>
         public bool ScanSoundEnable { get; set; }
 
@@ -225,10 +220,7 @@ namespace AlneTia.ALMEVIKControl
             control = GetActiveControl();
             if (control != null)
             {
-                if (PerformReadout)
-                {
-                    Readout(control.GetReadoutText());
-                }
+                DoReadoutExtra();
                 UpdateHelpWindow(control);
             }
             if (ScanPerformed != null)
@@ -309,9 +301,11 @@ namespace AlneTia.ALMEVIKControl
 
         #region システム制御への依頼
 
-        /// <summary>システム制御へアプリケーションを登録する</summary>
+        /// <summary>設定から視線入力機の使用を読み、システム制御へアプリケーションを登録する</summary>
         public void Setup()
         {
+            useGazeInputDevice = ALMEVIKUtils.GetApplicationPropertyString("UseGazeInputDevice") == "true";
+            UpdateIcon();
             ALMEVIKUtils.PostMessageGeneric(SystemWindow, ALMEVIKUtils.ALMEVIKGenericCommand.RegisterApplication, this.Handle);
         }
 
@@ -357,9 +351,10 @@ namespace AlneTia.ALMEVIKControl
         public void DoReadoutExtra()
         {
             IKEDControl control = GetActiveControl();
-            if (PerformReadout && control != null)
+            string text = control == null ? null : control.GetReadoutText();
+            if (PerformReadout && !String.IsNullOrEmpty(text))
             {
-                Readout(control.GetReadoutText());
+                Readout(text);
             }
         }
 
