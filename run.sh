@@ -15,6 +15,12 @@ for part in */data; do
   [ -d "$part/DAT" ] && cp -rn "$part/DAT/." "$share/DAT/"
   [ -d "$part/EXE" ] && cp -rn "$part/EXE/." "$exe/"
 done
+# ProgramFiles is empty under Mono, so the program folder is the relative path DALMEZA\DEN\EXE, and
+# MONO_IOMAP maps the backslashes of absolute paths only: links named with backslashes stand in
+# (from run/, from the program folder, the working folder of the programs started from it, and for DEFAULT\*).
+ln -sfn DALMEZA/DEN/EXE 'run/DALMEZA\DEN\EXE'
+ln -sfn . "$exe/DALMEZA\\DEN\\EXE"
+for f in "$exe"/DEFAULT/*; do [ -e "$f" ] && ln -sfn "DEFAULT/${f##*/}" "$exe/DEFAULT\\${f##*/}"; done
 for name in DENSYSCTL.EXE DENCOMEBACK.exe DENCFGSP.EXE DENKEYBD.EXE; do
   cp stubs/HostProgram/bin/Debug/net48/HostProgram.exe "$exe/$name"
 done
@@ -24,6 +30,6 @@ case "$prog" in
   example) out=examples/ALMEVIKExample/bin/Debug/net48; prog=ALMEVIKExample ;;
   *) echo "unknown program: $prog" >&2; exit 2 ;;
 esac
-cp -r "$out/." "$exe/"
+cp -r --remove-destination "$out/." "$exe/"   # new files, so running programs keep theirs
 cd run
 MONO_IOMAP=all exec mono "DALMEZA/DEN/EXE/$prog.exe"

@@ -1057,8 +1057,9 @@ namespace AlneTia.ALMEVIKControl
             // リストボックスのサイズを元のサイズに戻す．
             listBox1.DropDownStyle = ComboBoxStyle.DropDownList;
             // Closing the drop-down and restoring originalHeight undoes GrowHeight; originalHeight
-            // is 0 unless Setup got a form.
-            listBox1.DroppedDown = false;
+            // is 0 unless Setup got a form. Mono keeps its dropped-down flag through the Simple
+            // style set in listBox1_DropDown, and then has no list to close and throws.
+            try { listBox1.DroppedDown = false; } catch (NullReferenceException) { }
             // Height is restored before selecting index 0 so that the selection event sees the
             // normal size.
             this.Height = originalHeight;

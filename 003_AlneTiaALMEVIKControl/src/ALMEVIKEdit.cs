@@ -59,6 +59,7 @@ namespace AlneTia.ALMEVIKControl
             // テキストが変更されたときはキャレットを太くする(表示されていない状態にはならない)
             protected override void OnTextChanged(EventArgs e)
             {
+                base.OnTextChanged(e);
                 ChangeCaret();
             }
 

@@ -10,6 +10,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <unistd.h>
 
 #define WM_COPYDATA 0x004A
 
@@ -77,7 +78,8 @@ int GetClassName(intptr_t hwnd, uint16_t *buf, int max) { if (buf && max > 0) bu
 intptr_t InvalidateRect(intptr_t hwnd, const void *rect, int erase) { return 1; }
 int GetClientRect(intptr_t hwnd, int32_t *rect) { if (rect) memset(rect, 0, 4 * sizeof(int32_t)); return 0; }
 int GetComboBoxInfo(intptr_t hwnd, void *info) { return 0; }
-intptr_t GetWindowThreadProcessId(intptr_t hwnd, uint32_t *pid) { if (pid) *pid = 0; return 0; }
+/* The only windows are the caller's own, so their process is the caller. */
+intptr_t GetWindowThreadProcessId(intptr_t hwnd, uint32_t *pid) { if (pid) *pid = (uint32_t)getpid(); return 0; }
 intptr_t GetForegroundWindow(void) { return 0; }
 int AttachThreadInput(intptr_t from, intptr_t to, int attach) { return 0; }
 int SystemParametersInfo(uint32_t action, uint32_t param, int32_t *value, uint32_t ini) { if (value) *value = 0; return 1; }
