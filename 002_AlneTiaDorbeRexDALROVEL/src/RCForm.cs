@@ -1048,7 +1048,7 @@ namespace AlneTia.DorbeRex.DALROVEL
                 }
 
                 //2.リモコン機能情報入手
-                this.RcCon.EnumerateFunction(0, out Rcinformation);
+                this.err = this.RcCon.EnumerateFunction(0, out Rcinformation);
                 if (this.err != ErrorCode.SUCCESS)
                 {
                     string msg = "リモコン制御イニシャルエラー";

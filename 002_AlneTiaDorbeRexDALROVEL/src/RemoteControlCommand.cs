@@ -5,9 +5,7 @@ using System.Xml;
 
 using System.Windows.Forms;
 
-using AlneTia.CyleTec;
-using RemoteControlManager;
-using RCDef;
+using AlneTia.DenUtil;
 
 namespace AlneTia.DorbeRex.DALROVEL
 {

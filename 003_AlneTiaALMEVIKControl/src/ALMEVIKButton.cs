@@ -892,9 +892,16 @@ namespace AlneTia.ALMEVIKControl
             }
         }
 
+        private bool enteringFocus;
+
         private void EnterFocus(object sender, EventArgs e)
         {
-            this.button1.Select();
+            // Mono raises Enter on this control again while the inner button is being selected.
+            if (this.enteringFocus)
+                return;
+            this.enteringFocus = true;
+            try { this.button1.Select(); }
+            finally { this.enteringFocus = false; }
         }
 
         /// <summary>

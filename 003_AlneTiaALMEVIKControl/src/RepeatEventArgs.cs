@@ -19,7 +19,11 @@ namespace AlneTia.ALMEVIKControl
             /// <summary>
             /// Marks a repeat raised because scanning stopped.
             /// </summary>
-            StopScan = 1
+            StopScan = 1,
+            /// <summary>
+            /// Marks a repeat reported while the pointer moves over a button; receivers ignore it.
+            /// </summary>
+            MouseMove = 2
         }
 
         /// <summary>
