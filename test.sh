@@ -5,7 +5,7 @@ cd "$(dirname "$0")"
 export MONO_IOMAP=all
 log=$(mktemp)
 dotnet build AlneTia.slnx -nologo -v q || { echo "build failed"; echo "0 passed, 1 failed"; exit 1; }
-xvfb-run -a -s "-screen 0 1280x1024x24" dotnet test AlneTia.slnx --no-build -m:1 2>&1 | tee "$log"
+timeout 1800 xvfb-run -a -s "-screen 0 1280x1024x24" dotnet test AlneTia.slnx --no-build -m:1 2>&1 | tee "$log"
 status=${PIPESTATUS[0]}
 passed=$(grep -oE "Passed: +[0-9]+" "$log" | awk '{s += $2} END {print s + 0}')
 failed=$(grep -oE "Failed: +[0-9]+" "$log" | awk '{s += $2} END {print s + 0}')
