@@ -113,6 +113,23 @@ namespace AlneTia.DorbeRex.DENCFGEU
 					this.ItemAdd("", "声の高低", instance.GetCurrentDataByItemName("ReadVoicePitch"));
 					this.ItemAdd("", "読上げ音量", instance.GetCurrentDataByItemName("ReadVolume"));
 				}
+				// Mono does not apply the AutoSize modes when rows are added, and the sizes it fits
+				// leave no room for the cell borders, so it would draw none of the 36-point text.
+				if (Type.GetType("Mono.Runtime") != null)
+				{
+					this.dataGridView1.AutoResizeColumnHeadersHeight();
+					this.dataGridView1.AutoResizeColumns();
+					this.dataGridView1.AutoResizeRows();
+					this.dataGridView1.ColumnHeadersHeight += 6;
+					foreach (DataGridViewColumn column in this.dataGridView1.Columns)
+					{
+						column.Width += 20;
+					}
+					foreach (DataGridViewRow row in this.dataGridView1.Rows)
+					{
+						row.Height += 6;
+					}
+				}
 				// With the designer widths 175, 153 and 153 the total is 481, so the width is 482;
 				// in a 1000-wide panel, Left becomes (1000-482)/2 = 259.
 				int num = 0;

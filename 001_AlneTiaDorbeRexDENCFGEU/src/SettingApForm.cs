@@ -15,7 +15,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 
-using AlneTia.DorbeRex.DENUTIL;
+using AlneTia.DenUtil;
 using AlneTia.ALMEVIKControl;
 
 namespace AlneTia.DorbeRex.DENCFGEU

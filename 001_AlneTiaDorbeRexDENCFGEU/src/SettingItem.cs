@@ -140,6 +140,7 @@ namespace AlneTia.DorbeRex.DENCFGEU
             Cmn.In("SettingItem:Reset()");
             try
             {
+                this._modify = false;
                 // 現在値の取得
                 if (Inspector.GetCurrentData(ref this._settingTag, out this._currentData))
                 {
