@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Xml;
 using AlneTia.ALMEVIKControl;
@@ -57,7 +58,13 @@ namespace ALMEVIKControl.Tests
         /// <summary>Delivers a host message to the KEDAPControl's window procedure.</summary>
         public void Host(ALMEVIKUtils.ALMEVIKGenericCommand command, int lParam = 0)
         {
-            Message m = Message.Create(Ap.Handle, ALMEVIKUtils.almevikGenericMessage, new IntPtr((int)command), new IntPtr(lParam));
+            Deliver(ALMEVIKUtils.almevikGenericMessage, new IntPtr((int)command), new IntPtr(lParam));
+        }
+
+        /// <summary>Delivers a message to the KEDAPControl's window procedure, as the system program's would arrive.</summary>
+        public void Deliver(int msg, IntPtr wParam, IntPtr lParam)
+        {
+            Message m = Message.Create(Ap.Handle, msg, wParam, lParam);
             typeof(KEDAPControl).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Ap, new object[] { m });
             Application.DoEvents();
         }
@@ -168,6 +175,37 @@ namespace ALMEVIKControl.Tests
                 f.Panel.Hide();
                 f.Ap.AdvanceControlFocus(f.Form, last);   // nothing can take the scan: it stays, and returns
                 Assert.Same(last, f.Ap.GetActiveControl());
+            }
+        }
+    
+        [Fact]
+        public void HostNotificationsRaiseEventsAndSetStatusText()
+        {
+            using (PanelForm f = new PanelForm())
+            {
+                ToolStripStatusLabel help = new ToolStripStatusLabel();
+                f.Ap.SetHelpWindow(help);
+                int changed = 0, closeRequests = 0;
+                f.Ap.SystemSettingChanged += (s, e) => changed++;
+                f.Ap.CloseRequest += (s, e) => closeRequests++;
+
+                f.Host(ALMEVIKUtils.ALMEVIKGenericCommand.NotifySystemSettingChanged);
+                Assert.Equal(1, changed);
+
+                ALMEVIKUtils.Win32COPYDATASTRUCT cds = new ALMEVIKUtils.Win32COPYDATASTRUCT();
+                string data = (int)ALMEVIKUtils.ALMEVIKStringCommand.SetStatusText + ":help: text";
+                cds.lpData = Marshal.StringToHGlobalUni(data);
+                cds.cbData = (data.Length + 1) * 2;
+                IntPtr p = Marshal.AllocHGlobal(Marshal.SizeOf(cds));
+                Marshal.StructureToPtr(cds, p, false);
+                f.Deliver(ALMEVIKUtils.WM_COPYDATA, IntPtr.Zero, p);
+                Marshal.FreeHGlobal(cds.lpData);
+                Marshal.FreeHGlobal(p);
+                Assert.Equal("help: text", help.Text);
+
+                f.Host(ALMEVIKUtils.ALMEVIKGenericCommand.RequestApplicationClose);
+                Assert.Equal(1, closeRequests);
+                Assert.False(f.Form.Visible);
             }
         }
     }
