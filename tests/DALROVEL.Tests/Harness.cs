@@ -27,7 +27,7 @@ namespace DALROVEL.Tests
         public string RemoteLog { get { return Path.Combine(Root, "remote.log"); } }
         public string HostLog { get { return Path.Combine(Root, "host.log"); } }
 
-        private static readonly string[] Kept = { "XML/DALROVEL.XML", "XML/bakDALROVEL.XML", "DAT/TTRemoteControlData.xml", "DAT/TTRemoteControlData.bak" };
+        private static readonly string[] Kept = { "XML/DENNOSIN.XML", "XML/DALROVEL.XML", "XML/bakDALROVEL.XML", "DAT/TTRemoteControlData.xml", "DAT/TTRemoteControlData.bak" };
         private readonly Dictionary<string, byte[]> saved = new Dictionary<string, byte[]>();
         private readonly string oldDirectory = Environment.CurrentDirectory;
 
@@ -55,13 +55,10 @@ namespace DALROVEL.Tests
             {
                 Link("DEFAULT/" + Path.GetFileName(f), Path.Combine(Exe, @"DEFAULT\" + Path.GetFileName(f)));
             }
-            // the system settings are shared with the settings program: installed only when missing, as run.sh does
+            // the shipped system settings; the ones there before are put back afterwards
             Directory.CreateDirectory(Path.Combine(Share, "XML"));
             Directory.CreateDirectory(Path.Combine(Share, "DAT"));
-            if (!File.Exists(Path.Combine(Share, "XML/DENNOSIN.XML")))
-            {
-                File.Copy(Path.Combine(Shipped, "XML/DENNOSIN.XML"), Path.Combine(Share, "XML/DENNOSIN.XML"));
-            }
+            File.Copy(Path.Combine(Shipped, "XML/DENNOSIN.XML"), Path.Combine(Share, "XML/DENNOSIN.XML"), true);
             Environment.CurrentDirectory = Root;
             Environment.SetEnvironmentVariable("REMOTE_STUB_LOG", RemoteLog);
             Environment.SetEnvironmentVariable("HOST_STUB_LOG", HostLog);

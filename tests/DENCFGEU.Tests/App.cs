@@ -16,7 +16,7 @@ namespace DENCFGEU.Tests
     /// <summary>
     /// Installs the shipped settings files where the program reads them: the data folder, and a program folder
     /// (relative to the working folder) with the host stand-in under the host names, linked as run.sh links it.
-    /// DENCFGEU's own files in the data folder are put back as they were afterwards.
+    /// The files it replaces in the data folder are put back as they were afterwards.
     /// </summary>
     public sealed class Installed : IDisposable
     {
@@ -24,7 +24,7 @@ namespace DENCFGEU.Tests
         public static readonly string Xml = ALMEVIKUtils.DenNoSinDataFolder;
         public static readonly string Ini = Path.Combine(Xml, "DenSoundCtl.ini");
         public static readonly string Exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "run", "DALMEZA", "DEN", "EXE");
-        private static readonly string[] Own = { "DENCFGEU.XML", "bakDENCFGEU.XML", "DenSoundCtl.ini" };
+        private static readonly string[] Own = { "DENNOSIN.XML", "DENCFGEU.XML", "bakDENCFGEU.XML", "DenSoundCtl.ini" };
         private readonly Dictionary<string, byte[]> saved = new Dictionary<string, byte[]>();
 
         public Installed()
@@ -34,11 +34,6 @@ namespace DENCFGEU.Tests
             {
                 string path = Path.Combine(Xml, name);
                 saved[name] = File.Exists(path) ? File.ReadAllBytes(path) : null;
-            }
-            string system = Path.Combine(Xml, "DENNOSIN.XML");
-            if (!File.Exists(system) || !File.ReadAllText(system).Contains("<WinCtrlPanel>"))
-            {
-                File.Copy(Path.Combine(Data, "XML", "DENNOSIN.XML"), system, true);
             }
             Reinstall();
 
@@ -55,9 +50,10 @@ namespace DENCFGEU.Tests
             Directory.SetCurrentDirectory(run);
         }
 
-        /// <summary>The shipped DENCFGEU.XML and sound settings file, as the start step installs them.</summary>
+        /// <summary>The shipped system settings, DENCFGEU.XML and sound settings file, as the start step installs them.</summary>
         public static void Reinstall()
         {
+            File.Copy(Path.Combine(Data, "XML", "DENNOSIN.XML"), Path.Combine(Xml, "DENNOSIN.XML"), true);
             File.Copy(Path.Combine(Data, "XML", "DENCFGEU.XML"), Path.Combine(Xml, "DENCFGEU.XML"), true);
             File.Copy(Path.Combine(Data, "XML", "DenSoundCtl.ini"), Ini, true);
         }
