@@ -304,7 +304,7 @@ namespace AlneTia.ALMEVIKControl
         /// <summary>設定から視線入力機の使用を読み、システム制御へアプリケーションを登録する</summary>
         public void Setup()
         {
-            useGazeInputDevice = ALMEVIKUtils.GetApplicationPropertyString("UseGazeInputDevice") == "true";
+            useGazeInputDevice = string.Compare(ALMEVIKUtils.GetApplicationPropertyString("UseGazeInputDevice"), "true", true) == 0;
             UpdateIcon();
             ALMEVIKUtils.PostMessageGeneric(SystemWindow, ALMEVIKUtils.ALMEVIKGenericCommand.RegisterApplication, this.Handle);
         }

@@ -231,6 +231,17 @@ namespace DALROVEL.Tests
             Application.DoEvents();
         }
 
+        /// <summary>Scans with the switch, as the system program does, to the button with this text and decides it.</summary>
+        public void Decide(string text)
+        {
+            for (int i = 0; i < 30 && Panel.GetReadoutText() != text; i++)
+            {
+                Host(ALMEVIKUtils.ALMEVIKGenericCommand.NotifyScan);
+            }
+            Assert.Equal(text, Panel.GetReadoutText());
+            Host(ALMEVIKUtils.ALMEVIKGenericCommand.NotifyDecide);
+        }
+
         public string[] Sent()
         {
             return File.Exists(Env.RemoteLog) ? File.ReadAllLines(Env.RemoteLog) : new string[0];

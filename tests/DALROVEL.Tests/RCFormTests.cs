@@ -107,17 +107,24 @@ namespace DALROVEL.Tests
         }
 
         [Fact]
-        public void RepeatResendsEveryIntervalUntilDecide()
+        public void RepeatStartsAtTheNextScanStepAndResendsAtTheButtonsIntervalUntilDecide()
         {
             using (Rc rc = new Rc(env))
             {
                 rc.Click("照明");
-                rc.Click("明るく");         // Repeat, RC:Generic:LT200:Brighter:500
-                Rc.Wait(1300);
+                rc.Click("点灯");           // another RC command first
+                rc.Decide("明るく");        // RC:Generic:LT200:Brighter:500, Repeat
+                Assert.Equal(2, rc.Sent().Length);
+                for (int i = 0; i < 12; i++)   // the system program's scan steps
+                {
+                    rc.Host(ALMEVIKUtils.ALMEVIKGenericCommand.NotifyScan);
+                    Rc.Wait(100);
+                }
                 int sent = rc.Sent().Length;
-                Assert.InRange(sent, 2, 4);
-                Assert.All(rc.Sent(), l => Assert.Equal("RunCommand 203 Generic LT200 Brighter", l));
+                Assert.InRange(sent, 4, 6);
+                Assert.All(rc.Sent().Skip(1), l => Assert.Equal("RunCommand 203 Generic LT200 Brighter", l));
                 rc.Host(ALMEVIKUtils.ALMEVIKGenericCommand.NotifyDecide);
+                rc.Host(ALMEVIKUtils.ALMEVIKGenericCommand.NotifyScan);
                 Rc.Wait(1200);
                 Assert.Equal(sent, rc.Sent().Length);
             }
@@ -129,7 +136,8 @@ namespace DALROVEL.Tests
             using (Rc rc = new Rc(env))
             {
                 rc.Click("照明");
-                rc.Click("明るく");
+                rc.Decide("明るく");
+                rc.Host(ALMEVIKUtils.ALMEVIKGenericCommand.NotifyScan);
                 Rc.Wait(700);
                 rc.Click("点灯");
                 int sent = rc.Sent().Length;
@@ -142,13 +150,14 @@ namespace DALROVEL.Tests
         [Fact]
         public void RepeatIntervalIsKeptAtLeast25ms()
         {
-            using (Rc rc = new Rc(env, d => Rc.AddButton(d, "照明", "速く", "Repeat", "RC:Generic:LT200:Brighter:10")))
+            using (Rc rc = new Rc(env, d => Rc.AddButton(d, "照明", "速く", "RC:Generic:LT200:Brighter:10", "Repeat")))
             {
                 rc.Click("照明");
                 rc.Click("速く");
+                rc.Host(ALMEVIKUtils.ALMEVIKGenericCommand.NotifyScan);
                 Rc.Wait(1000);
                 rc.Host(ALMEVIKUtils.ALMEVIKGenericCommand.NotifyDecide);
-                Assert.InRange(rc.Sent().Length, 8, 1000 / 25 + 1);
+                Assert.InRange(rc.Sent().Length, 8, 1000 / 25 + 2);
             }
         }
 
@@ -166,11 +175,18 @@ namespace DALROVEL.Tests
             Assert.Equal(interval, new ConfigInfo().DefaultRepeatInterval);
         }
 
-        [Fact]
-        public void SysStartsTheSystemProgramAndHidesTheForm()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void SysStartsTheSystemProgramAndHidesTheForm(bool afterSystemSettingChange)
         {
             using (Rc rc = new Rc(env))
             {
+                if (afterSystemSettingChange)
+                {
+                    // the system program reports changed settings: they are read again from SystemSettingPath
+                    rc.Host(ALMEVIKUtils.ALMEVIKGenericCommand.NotifySystemSettingChanged);
+                }
                 // the start has started the system program once already
                 Assert.True(Rc.Pump(() => File.Exists(env.HostLog), 15000));
                 Rc.Wait(1000);

@@ -227,6 +227,19 @@ namespace DENCFGEU.Tests
         }
 
         [Fact]
+        public void WithGazeInputInAnyCaseTheHelperSettingsAskForCtrlAndDoNotStart()
+        {
+            string system = Path.Combine(Installed.Xml, "DENNOSIN.XML");
+            using (App app = new App(() => File.WriteAllText(system, File.ReadAllText(system).Replace("<UseGazeInputDevice>false<", "<UseGazeInputDevice>True<"))))
+            {
+                app.AnswerPlainBox(DialogResult.OK);
+                ((Button)App.Field(app.Upper, "btnCfgSP")).PerformClick();
+                Assert.Single(app.Boxes);
+                Assert.False(app.Form.flag_supportset);
+            }
+        }
+
+        [Fact]
         public void BrokenSettingsFileIsRestoredFromTheBackupElseTheDefaultCopy()
         {
             string file = Path.Combine(Installed.Xml, "DENCFGEU.XML");
