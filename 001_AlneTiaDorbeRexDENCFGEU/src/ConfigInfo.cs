@@ -254,12 +254,12 @@ namespace AlneTia.DorbeRex.DENCFGEU
       bool xok = true;
       try
       {
-        // Only XmlException is caught here. Any other failure, such as a missing folder or denied
-        // access, propagates to the constructor's handler and skips the rest of Initialize,
-        // leaving every setting item null.
+        // A file that does not parse or does not exist is restored below. Any other failure, such
+        // as a missing folder or denied access, propagates to the constructor's handler and skips
+        // the rest of Initialize, leaving every setting item null.
         xdoc.Load(_configFilePath);
       }
-      catch (XmlException)
+      catch (Exception ex) when (ex is XmlException || ex is FileNotFoundException)
       { 
         // 無いとき、上書き破壊されているとき
         xok = false;
@@ -620,14 +620,14 @@ namespace AlneTia.DorbeRex.DENCFGEU
             if (value.Count >= 1)
             {
               string strValue = (string)value["1"];
-              // When parsing fails, TryParse sets ret to 0, not -1. A non-numeric value is only
-              // traced, and the method returns 0, which counts as a valid setting.
+              // A non-numeric value is traced and gives -1, the failure marker.
               if (Int32.TryParse(strValue,out ret))
               {
                 sb.Append("設定値を取得しました。");
               }
               else
               {
+                ret = -1;
                 sb.Append("【ERROR】設定値を数値に変換できません。");
               }
               sb.Append(" ( ");

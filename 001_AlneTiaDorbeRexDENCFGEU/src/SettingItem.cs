@@ -167,6 +167,12 @@ namespace AlneTia.DorbeRex.DENCFGEU
             try
             {
 
+                // A setting without an item list offers only its current value.
+                if (settingdata == null)
+                {
+                    settingdata = new string[0];
+                }
+
                 //選択データの存在チェック
                 bool existenceFlg = false;
                 foreach (string s in (string[])settingdata)

@@ -178,24 +178,26 @@ namespace AlneTia.DorbeRex.DENCFGEU
                 // Win32_OperatingSystem情報のクエリ結果を取得するように設定
 				ObjectQuery query = new ObjectQuery("select * from Win32_OperatingSystem");
                 // ネームスペースとクエリを指定して接続を行います
-				ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query);
-
-                // 検索結果を扱うループを作ります
-				foreach(ManagementObject obj in searcher.Get())
+                // 検索オブジェクト、結果、各オブジェクトは、例外のときも using で解放します
+				using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
+				using (ManagementObjectCollection results = searcher.Get())
 				{
-                    // 引数にFlagの値が入ったManagementBaseObjectオブジェクトを生成する
-					ManagementBaseObject param = obj.GetMethodParameters("Win32Shutdown");
-                    // Flagに対して、シャットダウンのフラグを指定します
-					param["Flags"] = nFlag;
-                    // Reservedに対して、予約領域フラグを指定します
-					param["Reserved"] = 0;
-                    // Win32Shutdownメソッドを引数はparam、処理オプションは指定なしで実行する
-					obj.InvokeMethod("Win32Shutdown", param, null);
+					// 検索結果を扱うループを作ります
+					foreach(ManagementObject obj in results)
+					{
+						using (obj)
+						// 引数にFlagの値が入ったManagementBaseObjectオブジェクトを生成する
+						using (ManagementBaseObject param = obj.GetMethodParameters("Win32Shutdown"))
+						{
+							// Flagに対して、シャットダウンのフラグを指定します
+							param["Flags"] = nFlag;
+							// Reservedに対して、予約領域フラグを指定します
+							param["Reserved"] = 0;
+							// Win32Shutdownメソッドを引数はparam、処理オプションは指定なしで実行する
+							obj.InvokeMethod("Win32Shutdown", param, null);
+						}
+					}
 				}
-		
-                // 検索オブジェクのリソースを解放します
-				searcher.Dispose();
-
             }
 			catch(Exception ex)
 			{
@@ -219,11 +221,13 @@ namespace AlneTia.DorbeRex.DENCFGEU
                 // message naming the full path instead of a bare start failure.
                 if (File.Exists(spath))
                 {
-                    Process process = new Process();
-                    process.StartInfo.FileName = spath;
-                    // The process is started and not waited for, so this returns as soon as the
-                    // launch succeeds.
-                    process.Start();
+                    using (Process process = new Process())
+                    {
+                        process.StartInfo.FileName = spath;
+                        // The process is started and not waited for, so this returns as soon as the
+                        // launch succeeds.
+                        process.Start();
+                    }
                 }
                 else
                 {
@@ -256,9 +260,11 @@ namespace AlneTia.DorbeRex.DENCFGEU
                 string spath = Path.Combine(ALMEVIKUtils.DenNoSinProgramFolder, "DENCOMEBACK.exe");
                 if (File.Exists(spath))
                 {
-                    Process process = new Process();
-                    process.StartInfo.FileName = spath;
-                    process.Start();
+                    using (Process process = new Process())
+                    {
+                        process.StartInfo.FileName = spath;
+                        process.Start();
+                    }
                 }
                 else
                 {

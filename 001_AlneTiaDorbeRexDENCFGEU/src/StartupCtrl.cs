@@ -89,6 +89,14 @@ namespace AlneTia.DorbeRex.DENCFGEU
                     return false;
                 }
             }
+            catch (AbandonedMutexException)
+            {
+                // The previous holder ended without releasing: the wait still gave this process
+                // ownership.
+                this._isRunning = true;
+
+                return true;
+            }
             catch (Exception ex)
             {
                 Cmn.ExceptionHandler(ex);

@@ -78,8 +78,8 @@ namespace AlneTia.DorbeRex.DALROVEL
             }
 
             XmlDocument Lxmldoc = new XmlDocument();
-            // Only an XmlException, meaning the file could not be parsed, clears this flag and
-            // selects the restore path.
+            // A file that could not be parsed or does not exist clears this flag and selects the
+            // restore path.
             bool bXmlLoad = true;
             try
             {
@@ -88,7 +88,7 @@ namespace AlneTia.DorbeRex.DALROVEL
                     Properties.Settings.Default.LocalSettingFile));
 
             }
-            catch (XmlException)
+            catch (Exception e) when (e is XmlException || e is FileNotFoundException)
             {
                 bXmlLoad = false;
                 m_Trace.TraceOut("BaseForm() : DALROVEL.XMLのLOADで例外が発生しました。 ", CustomTraceCategory.Exception);

@@ -89,13 +89,14 @@ namespace AlneTia.DorbeRex.DALROVEL {
                 // This load only checks that the file parses; the document is reused and
                 // overwritten by the settings load below.
                 xDoc.Load(xmlPath);
-            } catch (XmlException) {
+            } catch (Exception e) when (e is XmlException || e is FileNotFoundException) {
                 checkOk = false;
                 ctrace.TraceOut("ConfigInfo() : TTRemoteControlData.XMLのCHECKで例外が発生しました。 ",
                                 AlneTia.DenUtil.CustomTraceCategory.Exception);
             }
-            // Only an XmlException leads here; the .bak file in the data folder is preferred and
-            // the setup default in the program folder is used only when no .bak exists.
+            // Only a file that does not parse or does not exist leads here; the .bak file in the
+            // data folder is preferred and the setup default in the program folder is used only
+            // when no .bak exists.
             if (!checkOk) {
                 //ディフォルト設定ファイルがセットアップされているかも知れないのでそのファイルをコピーして作成する。
                 string bakPath = Path.Combine(ALMEVIKUtils.DenNoSinDatFolder, "TTRemoteControlData.bak");
@@ -126,7 +127,7 @@ namespace AlneTia.DorbeRex.DALROVEL {
                 // From here the document holds the panel's own settings, and it is kept as
                 // ApplicationSetting so UpdateConfigFile can save it back to the same path.
                 xDoc.Load(iFileName);
-            } catch (XmlException) {
+            } catch (Exception e) when (e is XmlException || e is FileNotFoundException) {
                 checkOk = false;
                 ctrace.TraceOut("ConfigInfo() : DALROVEL.XMLのLOADで例外が発生しました。 ", AlneTia.DenUtil.CustomTraceCategory.Exception);
             }

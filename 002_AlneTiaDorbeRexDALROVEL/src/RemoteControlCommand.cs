@@ -428,9 +428,8 @@ namespace AlneTia.DorbeRex.DALROVEL
                 m_Trace.TraceOut(string.Format(Properties.Resources.strInfoMMRegist,button.DisplayText), CustomTraceCategory.Info);
 
                 // Inserts at index 5 rather than the front, so the first five entries stay in
-                // place; this throws ArgumentOutOfRangeException when the list holds fewer than
-                // five items, and the catch below then returns null.
-                _buttonList.Insert(5, button);
+                // place; a list with fewer than five items gets the button at its end.
+                _buttonList.Insert(Math.Min(5, _buttonList.Count), button);
 
                 // Caps the list at 25 entries. With 25 items before the call, the insert makes 26,
                 // and the entry at index 25 (the last one) is removed and returned to the caller.

@@ -62,7 +62,17 @@ namespace AlneTia.DorbeRex.DALROVEL
 
             //mutexの所有権を要求する
             //既にMutexの所有権を得ている場合は、ここではロックされない
-            if (_mutex.WaitOne(0, false))
+            bool owned;
+            try
+            {
+                owned = _mutex.WaitOne(0, false);
+            }
+            catch (System.Threading.AbandonedMutexException)
+            {
+                //前の起動が解放せずに終了した場合も、所有権は得ている
+                owned = true;
+            }
+            if (owned)
             {
                 //Mutex確保成功
                 return true;
@@ -115,9 +125,16 @@ namespace AlneTia.DorbeRex.DALROVEL
                 if (p.Id != me.Id)  //プロセスが違う
                 {
                     //同じファイルなら1つだけ返す
-                    if (String.Compare(p.MainModule.FileName, me.MainModule.FileName, true) == 0)   //大文字・小文字区別しない
+                    try
                     {
-                        return p;
+                        if (String.Compare(p.MainModule.FileName, me.MainModule.FileName, true) == 0)   //大文字・小文字区別しない
+                        {
+                            return p;
+                        }
+                    }
+                    catch (System.ComponentModel.Win32Exception)
+                    {
+                        //別ユーザーなどでモジュールを読めないプロセスは対象外
                     }
                 }
             }
@@ -134,7 +151,7 @@ namespace AlneTia.DorbeRex.DALROVEL
             bool isExist = false;
             try
             {
-                System.Threading.Mutex.OpenExisting(settingConstName);
+                System.Threading.Mutex.OpenExisting(settingConstName).Close();
                 isExist = true;
             }
             catch (Exception)

@@ -435,13 +435,12 @@ namespace AlneTia.ALMEVIKControl
             {
                 this.selectedImage = ALMEVIKUtils.CreateSelectedImage(this.image);
             }
-            // The scaled bitmap takes its size from the normal image but is drawn from the
-            // selected image. This works because a selected image is derived from the normal image
-            // when none is configured.
+            // The scaled bitmap is the selected image enlarged by SelectScale. A selected image is
+            // derived from the normal image when none is configured.
             if (selectedImage != null && SelectScale != 1.0)
             {
-                int newWidth = (int)(image.Width * SelectScale);
-                int newHeight = (int)(image.Height * SelectScale);
+                int newWidth = (int)(selectedImage.Width * SelectScale);
+                int newHeight = (int)(selectedImage.Height * SelectScale);
 
                 Bitmap bitmap = new Bitmap(newWidth, newHeight);
                 using (Graphics g = Graphics.FromImage(bitmap))
@@ -1060,6 +1059,7 @@ namespace AlneTia.ALMEVIKControl
                     grayBrush = new SolidBrush(Color.Gray);
                     pen = new Pen(grayBrush);
                     g.DrawRectangle(pen, new Rectangle(0, 0, (this.Width - 1), (this.Height - 1)));
+                    grayBrush.Dispose();
                 }
                 else
                 {
@@ -1107,6 +1107,8 @@ namespace AlneTia.ALMEVIKControl
                     ps[2] = new Point(w/2 + (ff/2), f);
                     g.FillPolygon(brush, ps);
                 }
+                pen.Dispose();
+                brush.Dispose();
             }
         }
     }

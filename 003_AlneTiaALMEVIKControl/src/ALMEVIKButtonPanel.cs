@@ -442,7 +442,7 @@ namespace AlneTia.ALMEVIKControl
             this.controlSetting = newControlSetting;
             this.defaults = newDefaults;
             this.type = newType;
-            this.defaultsForButtons = ALMEVIKUtils.GetDefaultsForControl(this.form.Name, "Button");
+            this.defaultsForButtons = ALMEVIKUtils.GetDefaultsForControl(this.form?.Name, "Button");
             if (this.controlSetting != null)
             {
                 XmlElement buttonDefaults = (XmlElement)this.controlSetting.SelectSingleNode("AppearanceDefaults/Button");
@@ -452,7 +452,7 @@ namespace AlneTia.ALMEVIKControl
                     this.defaultsForButtons.Insert(0, buttonDefaults);
                 }
             }
-            List<XmlElement> defaultsForPopupMenu = ALMEVIKUtils.GetDefaultsForControl(this.form.Name, "PopupMenu");
+            List<XmlElement> defaultsForPopupMenu = ALMEVIKUtils.GetDefaultsForControl(this.form?.Name, "PopupMenu");
             if (this.controlSetting != null)
             {
                 XmlElement popupMenuDefaults = (XmlElement)this.controlSetting.SelectSingleNode("AppearanceDefaults/PopupMenu");
@@ -535,6 +535,12 @@ namespace AlneTia.ALMEVIKControl
             this.scanningColFrom = 0;
             this.scanningColTo = this.arrangeSize.Width;
             this.CalcButtonSize();
+            // ボタンを新しい配置で作り直す
+            if (this.menuNode != null)
+            {
+                this.CreateButtons();
+                this.Arrange();
+            }
 
             // 表示を戻す
             this.Show();
@@ -779,7 +785,7 @@ namespace AlneTia.ALMEVIKControl
                 {
                     if (this.buttons[x][y] != null)
                     {
-                        this.buttons[x][y].SetSize(this.unitButtonSize);
+                        this.buttons[x][y].SetSize(this.GetButtonSize(x, y));
                     }
                 }
             }
@@ -958,7 +964,7 @@ namespace AlneTia.ALMEVIKControl
                     m_Trace.TraceOut("ALMEVIKButtonPanel:perseCommands:MoveMenu", CustomTraceCategory.Variable);
                     this.StopScan();
                     this.ScanDecide();
-                    this.form.Activate();
+                    this.form?.Activate();
                 }
                 else if (name == "PopupMenu")
                 {
@@ -968,7 +974,7 @@ namespace AlneTia.ALMEVIKControl
                     // the decide reset happen only for a pop-up that was actually shown.
                     if (this.poppingUp)
                     {
-                        this.apControl.DoReadoutExtra();
+                        this.apControl?.DoReadoutExtra();
                         this.decide = false;
                     }
                 }
@@ -2563,9 +2569,9 @@ namespace AlneTia.ALMEVIKControl
         /// <param name="disposing"> 解放するオブジェクト </param>
         protected override void Dispose(bool disposing)
         {
-            if (disposing && (this.components != null))
+            if (disposing)
             {
-                this.components.Dispose();
+                this.components?.Dispose();
                 this.ReleaseButtons();
                 if (this.popupMenuControl != null)
                 {

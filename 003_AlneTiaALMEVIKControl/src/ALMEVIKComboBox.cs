@@ -465,8 +465,7 @@ namespace AlneTia.ALMEVIKControl
                 // apControlのセットアップ
                 apControl = newApControl;
             }
-            // The overload below reads form.Name, so the form field must already be set before
-            // this call or it throws.
+            // The overload below takes the form's own defaults only when a form is set.
             Setup(type, newApplicationSetting, newControlSetting, newDefaults);
 
             // The popup handler and scanner registration also depend on a form; calling this twice
@@ -523,7 +522,7 @@ namespace AlneTia.ALMEVIKControl
             }
 
             // ポップアップメニュー用の初期値設定を取得する．
-            defaultsForPopup = ALMEVIKUtils.GetDefaultsForControl(form.Name, "PopupMenu");
+            defaultsForPopup = ALMEVIKUtils.GetDefaultsForControl(form?.Name, "PopupMenu");
             // The control's own PopupMenu defaults are inserted at index 0 so they come before the
             // form-level defaults.
             if (controlSetting != null)
@@ -941,15 +940,16 @@ namespace AlneTia.ALMEVIKControl
             // ポップアップメニュー用のイベント引数情報データを格納
             PopupMenuEventArgs pe = (PopupMenuEventArgs)e;
 
+            // ポップアップを行っているモードかの有無を初期化
+            // Cleared before the commands run, so next and previous candidate step the list.
+            poppingUp = false;
+
             // イベント引数情報データ内に格納コマンド情報データがある場合は
             if (pe.Commands != null)
             {
                 // コマンド情報を解析
                 ParseCommands((XmlElement)pe.Commands, (Control)sender);
             }
-
-            // ポップアップを行っているモードかの有無を初期化
-            poppingUp = false;
         }
 
         /// <summary>

@@ -429,8 +429,8 @@ namespace AlneTia.ALMEVIKControl
 
 			string groupPath = type == null ? null : "Settings[@Type='" + type + "']";
 
-			// Uses form.Name, so a form must already be set before this overload runs.
-			defaultsForPopup = ALMEVIKUtils.GetDefaultsForControl(form.Name, "PopupMenu");
+			// The form's own defaults are used only when a form is set.
+			defaultsForPopup = ALMEVIKUtils.GetDefaultsForControl(form?.Name, "PopupMenu");
 			XmlElement settingBase = null;
 			settingBase = controlSetting;
 			if (settingBase != null)
@@ -694,16 +694,16 @@ namespace AlneTia.ALMEVIKControl
 				ParseCommands((XmlElement)popupe.Commands, (Control)sender);
 			}
 
-			// Cleared after ParseCommands, so SelectedIndex changes made while parsing are ignored
-			// by listBox1_SelectedIndexChanged.
-			this.poppingUp = false;
-
 			if (popupe.Commands == null)
 			{
 				/* キャンセル */
 				this.scanIndex = this.listBox1.SelectedIndex;
 				this.listBox1.SelectedIndex = -1;
 			}
+
+			// Cleared after ParseCommands and the cancel, so SelectedIndex changes made by either are
+			// ignored by listBox1_SelectedIndexChanged.
+			this.poppingUp = false;
 		}
 
 		protected void ParseCommands(XmlElement commandNode, Control sender)

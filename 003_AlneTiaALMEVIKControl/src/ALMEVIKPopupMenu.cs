@@ -561,10 +561,15 @@ namespace AlneTia.ALMEVIKControl
                 return false;
             }
             
-            // scanCount counts completed passes and restarts at 0 after ScanoutCount passes.
-            // Nothing here stops the scan.
+            // scanCount counts completed passes. After ScanoutCount passes the scan ends without a
+            // choice when Scanout is on, and restarts at 0 otherwise.
             if(scanCount >= this.ScanoutCount)
             {
+                if(scanout)
+                {
+                    StopScan();
+                    return false;
+                }
                 scanCount = 0;
             }
 

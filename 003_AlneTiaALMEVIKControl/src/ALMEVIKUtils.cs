@@ -981,6 +981,7 @@ namespace AlneTia.ALMEVIKControl
             if (systemApMutex.WaitOne(0, false))
             {
                 systemApMutex.ReleaseMutex();
+                systemApMutex.Close();
 
                 String programName = GetApplicationPropertyString("SystemProgramName");
                 String path = (programName == null) ? null : System.IO.Path.Combine(DenNoSinProgramFolder, programName);
@@ -1005,6 +1006,7 @@ namespace AlneTia.ALMEVIKControl
 
                 created = true;
             }
+            systemApMutex.Close();
 
             bool existing;
             // The readiness signal is a mutex held by the controller while it starts up. Acquiring
@@ -1016,9 +1018,11 @@ namespace AlneTia.ALMEVIKControl
             // left behind when its owner exited, raises AbandonedMutexException instead.
             if (!readyMutex.WaitOne(timeout, false))
             {
+                readyMutex.Close();
                 return false;
             }
             readyMutex.ReleaseMutex();
+            readyMutex.Close();
 
             // 新規に起動した場合には、イベントが発行されるタイミングと、メッセージループに入ってメッセージの受け取りが開始されるタイミングにずれがあることが見込まれるため、少し待つ。
             if (created)
@@ -1073,7 +1077,7 @@ namespace AlneTia.ALMEVIKControl
             // back afterwards. If an exception escaped between these calls, the timeout would stay
             // at 0.
             SystemParametersInfo(SPI_GETFOREGROUNDLOCKTIMEOUT, 0, ref tmpTimeout, 0);
-            SystemParametersInfo(SPI_SETFOREGROUNDLOCKTIMEOUT, 0, ref newTimeout, 0);
+            SystemParametersInfo(SPI_SETFOREGROUNDLOCKTIMEOUT, 0, new IntPtr(newTimeout), 0);
             SetForegroundWindow(formHandle);
             SetActiveWindow(formHandle);
             if (controlHandle != IntPtr.Zero)
@@ -1088,7 +1092,7 @@ namespace AlneTia.ALMEVIKControl
                 }
                 SendMessage(controlHandle, WM_SETFOCUS, lastFocusedWindow, IntPtr.Zero);
             }
-            SystemParametersInfo(SPI_SETFOREGROUNDLOCKTIMEOUT, 0, ref tmpTimeout, 0);
+            SystemParametersInfo(SPI_SETFOREGROUNDLOCKTIMEOUT, 0, new IntPtr(tmpTimeout), 0);
             AttachThreadInput(tidCaller, tidTarget, 0);
 
             m_Trace.TraceOut("ALMEVIKUtils:\tForceActivateWindow():End", AlneTia.DenUtil.CustomTraceCategory.RetValue);
@@ -1172,6 +1176,11 @@ namespace AlneTia.ALMEVIKControl
         [DllImport("user32.dll")]
         public static extern Int32 SystemParametersInfo(UInt32 uiAction,
         UInt32 uiParam, ref Int32 pvParam, UInt32 fWinIni);
+
+        /// <summary>The SET actions take the value itself in pvParam, not a pointer to it.</summary>
+        [DllImport("user32.dll")]
+        public static extern Int32 SystemParametersInfo(UInt32 uiAction,
+        UInt32 uiParam, IntPtr pvParam, UInt32 fWinIni);
 
         [DllImport("user32.dll")]
         public static extern Int32 SetForegroundWindow(IntPtr handle);

@@ -4,9 +4,9 @@ namespace AlneTia.ALMEVIKControl
 	public enum ScanOrder
 	{
 		/// <summary>
-		/// Value is the index step: 1 moves forward, -1 moves back.
+		/// Value is the index step: Ascending (1) moves forward, Descending (-1) moves back.
 		/// </summary>
-		Descending = 1,
-		Ascending = -1
+		Descending = -1,
+		Ascending = 1
 	}
 }

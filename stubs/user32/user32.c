@@ -4,7 +4,8 @@
  * There is no window manager here: nothing is delivered, SendMessage and
  * PostMessage return 0. When USER32_STUB_LOG names a file, each of them
  * appends one line there: window, message, wParam, lParam and, for
- * WM_COPYDATA, the text it carries.
+ * WM_COPYDATA, the text it carries. SystemParametersInfo keeps the
+ * foreground lock timeout that it is set to.
  */
 #include <stdint.h>
 #include <stdio.h>
@@ -82,7 +83,16 @@ int GetComboBoxInfo(intptr_t hwnd, void *info) { return 0; }
 intptr_t GetWindowThreadProcessId(intptr_t hwnd, uint32_t *pid) { if (pid) *pid = (uint32_t)getpid(); return 0; }
 intptr_t GetForegroundWindow(void) { return 0; }
 int AttachThreadInput(intptr_t from, intptr_t to, int attach) { return 0; }
-int SystemParametersInfo(uint32_t action, uint32_t param, int32_t *value, uint32_t ini) { if (value) *value = 0; return 1; }
+/* The foreground lock timeout, from Windows' default: SPI_GETFOREGROUNDLOCKTIMEOUT (0x2000) writes it
+ * through the pointer, SPI_SETFOREGROUNDLOCKTIMEOUT (0x2001) takes the value itself in its place. */
+static int32_t foreground_lock_timeout = 200000;
+int SystemParametersInfo(uint32_t action, uint32_t param, void *value, uint32_t ini)
+{
+    if (action == 0x2000 && value) *(int32_t *)value = foreground_lock_timeout;
+    else if (action == 0x2001) foreground_lock_timeout = (int32_t)(intptr_t)value;
+    else return 0;
+    return 1;
+}
 int SetForegroundWindow(intptr_t hwnd) { return 1; }
 intptr_t SetActiveWindow(intptr_t hwnd) { return 0; }
 intptr_t GetFocus(void) { return 0; }

@@ -19,7 +19,7 @@ namespace ALMEVIKControl.Tests
     <TextColor>Black</TextColor><SelectedTextColor>White</SelectedTextColor><SelectedBackColor>Blue</SelectedBackColor>
   </Settings></Button></AppearanceDefaults>
   <Forms><Form Name='TestForm'><Controls><ButtonPanel Name='panel'><Settings Type='default'>
-    <InitialMenu>Main</InitialMenu><DisplaySize><X>1</X><Y>2</Y></DisplaySize>
+    <InitialMenu>Main</InitialMenu><DisplaySize><X>1</X><Y>2</Y></DisplaySize><BottomButtonHeightRatio>1.5</BottomButtonHeightRatio>
   </Settings></ButtonPanel></Controls></Form></Forms>
   <Menus>
     <Menu Name='Main'>
@@ -30,6 +30,10 @@ namespace ALMEVIKControl.Tests
     </Menu>
     <Menu Name='Second'>
       <Item><Button><Settings Type='default'><Text>Back</Text></Settings></Button><Commands><MoveMenu>Main</MoveMenu></Commands></Item>
+      <Item><Button><Settings Type='default'><Text>Pop</Text></Settings></Button><Commands><PopupMenu>Choices</PopupMenu></Commands></Item>
+    </Menu>
+    <Menu Name='Choices'>
+      <Item><MenuItem><Text>One</Text><ReadoutText>one</ReadoutText></MenuItem><Commands><LocalCommand>One</LocalCommand></Commands></Item>
     </Menu>
   </Menus>
 </ApplicationSetting>";
@@ -103,6 +107,37 @@ namespace ALMEVIKControl.Tests
             {
                 Environment.SetEnvironmentVariable("USER32_STUB_LOG", null);
                 File.Delete(log);
+            }
+        }
+
+        [Fact]
+        public void PanelSetUpWithoutFormOrApControlMovesMenuAndPopsUp()
+        {
+            using (PanelForm f = new PanelForm())
+            {
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(PanelForm.Settings);
+                ALMEVIKButtonPanel panel = new ALMEVIKButtonPanel { Width = 300, Height = 200 };
+                f.Form.Controls.Add(panel);
+                panel.Setup("default", doc.DocumentElement, (XmlElement)doc.SelectSingleNode("//ButtonPanel"), null);
+                panel.Controls.OfType<ALMEVIKButton>().First(b => b.Button.Text == "Next").Button.PerformClick();
+                Assert.Equal("Second", panel.CurrentMenuName);
+                panel.Controls.OfType<ALMEVIKButton>().First(b => b.Button.Text == "Pop").Button.PerformClick();
+                Assert.Equal("one", panel.GetReadoutText());
+            }
+        }
+
+        [Fact]
+        public void ResizeAndNewArrangementKeepTheButtonsAndTheTallerBottomRow()
+        {
+            using (PanelForm f = new PanelForm())
+            {
+                f.Panel.Height = 250;
+                ALMEVIKButton[] buttons = f.Panel.Controls.OfType<ALMEVIKButton>().OrderBy(b => b.Top).ToArray();
+                Assert.Equal((int)(buttons[0].Height * 1.5), buttons[1].Height);
+
+                f.Panel.SetArrangement(new System.Drawing.Size(2, 1), new System.Drawing.Size(2, 1));
+                Assert.Equal(new[] { "Hello", "Next" }, f.Panel.Controls.OfType<ALMEVIKButton>().Select(b => b.Button.Text).OrderBy(t => t));
             }
         }
 

@@ -81,6 +81,7 @@ namespace DALROVEL.Tests
         {
             using (Rc rc = new Rc(env))
             {
+                Assert.True(rc.Form.InitialRemote());   // the controller answers that it is initialised already
                 rc.Click("テレビ");
                 rc.Click("電源");
                 rc.Click("照明");

@@ -240,7 +240,7 @@ namespace DENCFGEU.Tests
         }
 
         [Fact]
-        public void BrokenSettingsFileIsRestoredFromTheBackupElseTheDefaultCopy()
+        public void BrokenOrMissingSettingsFileIsRestoredFromTheBackupElseTheDefaultCopy()
         {
             string file = Path.Combine(Installed.Xml, "DENCFGEU.XML");
             string backup = Path.Combine(Installed.Xml, "bakDENCFGEU.XML");
@@ -252,6 +252,10 @@ namespace DENCFGEU.Tests
                 ConfigInfo restored = (ConfigInfo)Activator.CreateInstance(typeof(ConfigInfo), true);
                 Assert.Equal("こんにちは。backup", restored.ReadoutSampleText);
                 Assert.Equal("14", restored.GetCurrentDataByItemName("FontSize"));
+
+                File.Delete(file);
+                restored = (ConfigInfo)Activator.CreateInstance(typeof(ConfigInfo), true);
+                Assert.Equal("こんにちは。backup", restored.ReadoutSampleText);
 
                 File.Delete(backup);
                 File.WriteAllText(file, "<ApplicationSetting><broken");
