@@ -2506,7 +2506,7 @@ namespace AlneTia.ALMEVIKControl
                 {
                     if (this.buttons[col][row] != null)
                     {
-                        Graphics middleGraph = Graphics.FromHwnd(this.buttons[col][row].Handle);
+                        using (Graphics middleGraph = Graphics.FromHwnd(this.buttons[col][row].Handle))
                         // Font sizes are tried from 100 down to 1. The first size where both fonts
                         // are strictly smaller than the button in width and height is used. If
                         // none fits, the fonts stay as they were.
@@ -2529,6 +2529,8 @@ namespace AlneTia.ALMEVIKControl
                                 }
                                 break;
                             }
+                            testFont.Dispose();
+                            testFontR.Dispose();
                         }
                     }
                 }

@@ -66,6 +66,7 @@ namespace AlneTia.ALMEVIKControl
             // フォーカスされたときはキャレットを太くする(表示されていない状態にはならない)
             protected override void OnGotFocus(EventArgs e)
             {
+                base.OnGotFocus(e);
                 ChangeCaret();
             }
         }
