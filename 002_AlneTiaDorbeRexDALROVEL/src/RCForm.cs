@@ -88,7 +88,7 @@ namespace AlneTia.DorbeRex.DALROVEL
         /// <summary>
         /// リモコンコマンドの繰り返し状態
         /// </summary>
-        private CommandReapeatStatus repeatStatus = CommandReapeatStatus.NotRepeat;
+        private CommandRepeatStatus repeatStatus = CommandRepeatStatus.NotRepeat;
         /// <summary>
         /// リモコンコマンド
         /// </summary>
@@ -105,7 +105,7 @@ namespace AlneTia.DorbeRex.DALROVEL
         /// <summary>
         /// リモコンコマンドの繰り返し状態を表す
         /// </summary>
-        private enum CommandReapeatStatus
+        private enum CommandRepeatStatus
         {
             /// <summary>
             /// No button is held; ChangeRepeatStatus(false) also disables the timer when entering
@@ -750,7 +750,7 @@ namespace AlneTia.DorbeRex.DALROVEL
                 {
                     // While Repeating, sends come from the repeat timer, so an RC: command
                     // arriving in that state is not sent again here.
-                    if (CommandReapeatStatus.Repeating != this.repeatStatus)
+                    if (CommandRepeatStatus.Repeating != this.repeatStatus)
                     {
                         SendRemoteCommand(eventArg.Command);
                     }
@@ -1204,11 +1204,11 @@ namespace AlneTia.DorbeRex.DALROVEL
                         // リモコンコマンドの準備ができている、または繰り返し中の場合は、
                         // リモコンコマンドのタイマーを動作させる
 
-                        if ((CommandReapeatStatus.Ready == this.repeatStatus || CommandReapeatStatus.Repeating == this.repeatStatus))
+                        if ((CommandRepeatStatus.Ready == this.repeatStatus || CommandRepeatStatus.Repeating == this.repeatStatus))
                         {
                             m_Trace.TraceOut(THIS_METHOD_NAME + ":Start Repeat Command", CustomTraceCategory.Info);
 
-                            this.repeatStatus = CommandReapeatStatus.Repeating;
+                            this.repeatStatus = CommandRepeatStatus.Repeating;
                             this.repeatedCommand = rcCommand;
                             this.commandRepeatTimer.Change(rptWait, 0);
                         }
@@ -1232,21 +1232,21 @@ namespace AlneTia.DorbeRex.DALROVEL
             {
                 // These handlers set NotRepeat without touching the timer; a pending tick then
                 // finds the state is not Repeating and sends nothing, which ends the chain.
-                this.repeatStatus = CommandReapeatStatus.NotRepeat;
+                this.repeatStatus = CommandRepeatStatus.NotRepeat;
                 string msg = string.Format("リモコン繰り返し間隔が範囲外です。{0}設定を確認してください。", Environment.NewLine);
                 RCUtilities.MsgBox(MsgType.Confirm, msg, Properties.Resources.strAppTitle, Properties.Resources.strErrHelp);
                 return false;
             }
             catch(FormatException )
             {
-                this.repeatStatus = CommandReapeatStatus.NotRepeat;
+                this.repeatStatus = CommandRepeatStatus.NotRepeat;
                 string msg = string.Format("リモコンデータの指定が不正です。{0}設定を確認してください。", Environment.NewLine);
                 RCUtilities.MsgBox(MsgType.Confirm, msg, Properties.Resources.strAppTitle, Properties.Resources.strErrHelp);
                 return false;
             }
             catch (Exception ex)
             {
-                this.repeatStatus = CommandReapeatStatus.NotRepeat;
+                this.repeatStatus = CommandRepeatStatus.NotRepeat;
                 RCUtilities.ExceptionHandler(ex, THIS_METHOD_NAME, false);
                 return false;
             }
@@ -1379,8 +1379,8 @@ namespace AlneTia.DorbeRex.DALROVEL
 
             if (e.CallType != RepeatEventArgs.RepeatCallType.MouseMove)
             {
-                if ((CommandReapeatStatus.NotRepeat == this.repeatStatus && e.RepeatStart)
-                    || (CommandReapeatStatus.Repeating == this.repeatStatus && !e.RepeatStart))
+                if ((CommandRepeatStatus.NotRepeat == this.repeatStatus && e.RepeatStart)
+                    || (CommandRepeatStatus.Repeating == this.repeatStatus && !e.RepeatStart))
                 {
                     this.ChangeRepeatStatus(e.RepeatStart);
                 }
@@ -1401,8 +1401,8 @@ namespace AlneTia.DorbeRex.DALROVEL
 
             if (e.CallType != RepeatEventArgs.RepeatCallType.MouseMove)
             {
-                if ((CommandReapeatStatus.NotRepeat == this.repeatStatus && e.RepeatStart)
-                    || (CommandReapeatStatus.Repeating == this.repeatStatus && !e.RepeatStart))
+                if ((CommandRepeatStatus.NotRepeat == this.repeatStatus && e.RepeatStart)
+                    || (CommandRepeatStatus.Repeating == this.repeatStatus && !e.RepeatStart))
                 {
                     this.ChangeRepeatStatus(e.RepeatStart);
                 }
@@ -1428,16 +1428,16 @@ namespace AlneTia.DorbeRex.DALROVEL
 
                 if (state)
                 {
-                    this.repeatStatus = CommandReapeatStatus.Ready;
+                    this.repeatStatus = CommandRepeatStatus.Ready;
                 }
                 else
                 {
-                    this.repeatStatus = CommandReapeatStatus.NotRepeat;
+                    this.repeatStatus = CommandRepeatStatus.NotRepeat;
                 }
 
                 // リモコン繰り返しタイマーの動作設定
                 // 繰り返しをしないことになったら、タイマーをOffにする
-                if (CommandReapeatStatus.NotRepeat == this.repeatStatus)
+                if (CommandRepeatStatus.NotRepeat == this.repeatStatus)
                 {
                     this.commandRepeatTimer.Change(Timeout.Infinite, Timeout.Infinite);
                 }
@@ -1473,7 +1473,7 @@ namespace AlneTia.DorbeRex.DALROVEL
                 System.Threading.Monitor.Enter(this.commandRepeatTimer, ref lockTaken);
 
                 // 繰り返し状態を確認する
-                if (CommandReapeatStatus.Repeating == this.repeatStatus)
+                if (CommandRepeatStatus.Repeating == this.repeatStatus)
                 {
                     isRepeating = true;
                 }
