@@ -158,7 +158,7 @@ namespace AlneTia.DorbeRex.DALROVEL
                 _config.ParentForm = this;
 
                 // メニュー情報
-                _menuManager = MenuManager.Inistance;
+                _menuManager = MenuManager.Instance;
                 // The singleton is checked here because every later step reads menus through it.
                 if (_menuManager == null)
                 {

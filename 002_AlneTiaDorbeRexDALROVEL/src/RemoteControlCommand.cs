@@ -46,7 +46,7 @@ namespace AlneTia.DorbeRex.DALROVEL
         /// <summary>
         /// メニューマネージャー クラスです。
         /// </summary>
-        private static readonly MenuManager _inistance = new MenuManager();
+        private static readonly MenuManager _instance = new MenuManager();
 
         /// <summary>
         /// メニュー情報
@@ -63,11 +63,11 @@ namespace AlneTia.DorbeRex.DALROVEL
         /// メニューマネージャーのインスタンスを取得します。
         /// </summary>
         /// <value>メニューマネージャーのインスタンス</value>
-        public static MenuManager Inistance
+        public static MenuManager Instance
         {
             get
             {
-                return _inistance;
+                return _instance;
             }
         }
 
@@ -838,46 +838,46 @@ namespace AlneTia.DorbeRex.DALROVEL
                 }
 
 
-                XmlElement settingElemnet1 = doc.CreateElement("Settings");
-                settingElemnet1.AppendChild(propertiesElement);
+                XmlElement settingElement1 = doc.CreateElement("Settings");
+                settingElement1.AppendChild(propertiesElement);
 
                 // Clone is a deep copy made before the Type attributes are set, so the two
                 // Settings elements share the same Properties content but each gets its own Type
                 // value.
-                XmlElement settingElemnet2 = (XmlElement)settingElemnet1.Clone();
-                settingElemnet1.SetAttribute("Type", "1");
-                settingElemnet2.SetAttribute("Type", "2");
+                XmlElement settingElement2 = (XmlElement)settingElement1.Clone();
+                settingElement1.SetAttribute("Type", "1");
+                settingElement2.SetAttribute("Type", "2");
 
-                XmlElement buttonElemnet = doc.CreateElement("Button");
-                buttonElemnet.AppendChild(settingElemnet1);
-                buttonElemnet.AppendChild(settingElemnet2);
+                XmlElement buttonElement = doc.CreateElement("Button");
+                buttonElement.AppendChild(settingElement1);
+                buttonElement.AppendChild(settingElement2);
 
-                XmlElement commandsElemnet = doc.CreateElement("Commands");
+                XmlElement commandsElement = doc.CreateElement("Commands");
 
                 // Commands use IsNullOrEmpty, unlike the text fields above, so empty commands
                 // produce no element.
                 if (!string.IsNullOrEmpty(_systemCommand))
                 {
-                    XmlElement systemCommandElemnet = doc.CreateElement("SystemCommand");
+                    XmlElement systemCommandElement = doc.CreateElement("SystemCommand");
                     XmlText systemCommandData = doc.CreateTextNode(_systemCommand);
-                    systemCommandElemnet.AppendChild(systemCommandData);
-                    commandsElemnet.AppendChild(systemCommandElemnet);
+                    systemCommandElement.AppendChild(systemCommandData);
+                    commandsElement.AppendChild(systemCommandElement);
                 }
 
                 if (!string.IsNullOrEmpty(_localCommand))
                 {
-                    XmlElement localCommandElemnet = doc.CreateElement("LocalCommand");
+                    XmlElement localCommandElement = doc.CreateElement("LocalCommand");
                     XmlText localCommandData = doc.CreateTextNode(_localCommand);
-                    localCommandElemnet.AppendChild(localCommandData);
-                    commandsElemnet.AppendChild(localCommandElemnet);
+                    localCommandElement.AppendChild(localCommandData);
+                    commandsElement.AppendChild(localCommandElement);
                 }
 
                 if (!string.IsNullOrEmpty(_moveMenu))
                 {
-                    XmlElement moveMenuElemnet = doc.CreateElement("MoveMenu");
+                    XmlElement moveMenuElement = doc.CreateElement("MoveMenu");
                     XmlText moveMenuData = doc.CreateTextNode(_moveMenu);
-                    moveMenuElemnet.AppendChild(moveMenuData);
-                    commandsElemnet.AppendChild(moveMenuElemnet);
+                    moveMenuElement.AppendChild(moveMenuData);
+                    commandsElement.AppendChild(moveMenuElement);
                 }
 
 
@@ -885,16 +885,16 @@ namespace AlneTia.DorbeRex.DALROVEL
 
                 // Button always has two Settings children at this point, so this check never
                 // fails; the Button element is always written even when all text fields are null.
-                if (buttonElemnet.HasChildNodes)
+                if (buttonElement.HasChildNodes)
                 {
-                    targetElement.AppendChild(buttonElemnet);
+                    targetElement.AppendChild(buttonElement);
                 }
 
                 // Commands is left out when all three command strings are null or empty, which
                 // matches XmlParser reading absent nodes as empty strings.
-                if (commandsElemnet.HasChildNodes)
+                if (commandsElement.HasChildNodes)
                 {
-                    targetElement.AppendChild(commandsElemnet);
+                    targetElement.AppendChild(commandsElement);
                 }
 
                 return targetElement;
