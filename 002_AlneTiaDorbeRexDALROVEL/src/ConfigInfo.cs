@@ -169,17 +169,17 @@ namespace AlneTia.DorbeRex.DALROVEL {
         /// AP共通設定を取込む
         /// </summary>
         /// <param name="doc">コンフィグファイル</param>
-        private void ImportAPSettigs(XmlDocument doc) {
+        private void ImportAPSettings(XmlDocument doc) {
             string funcName = "RCUSRAP:ConfigInfo:ImportAPSettigs()";
 
             try {
                 XmlNode appProSetNode;
-                StringBuilder appProperies = new StringBuilder();
+                StringBuilder appProperties = new StringBuilder();
 
                 // ApplicationSetting/ApplicationProperties
-                appProperies.Append("ApplicationSetting/");
-                appProperies.Append("ApplicationProperties");
-                appProSetNode = doc.SelectSingleNode(appProperies.ToString());
+                appProperties.Append("ApplicationSetting/");
+                appProperties.Append("ApplicationProperties");
+                appProSetNode = doc.SelectSingleNode(appProperties.ToString());
 
                 if (appProSetNode != null) {
                     XmlElement textNode;
@@ -362,7 +362,7 @@ namespace AlneTia.DorbeRex.DALROVEL {
 
                 // Runs first so the file names and repeat interval are set even if the form
                 // settings below fail.
-                ImportAPSettigs(doc);
+                ImportAPSettings(doc);
 
                 // Configファイルの読み込み
                 XmlDocument doc2 = new XmlDocument();

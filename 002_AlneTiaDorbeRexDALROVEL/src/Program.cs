@@ -36,8 +36,8 @@ namespace AlneTia.DorbeRex.DALROVEL
                     //他のインスタンスにメッセージを送信してアプリケーションを終了する
                     int msgID = ProgramID;
                     ProgramID = -1;
-                    List<IntPtr> reciepients = AlneTia.ALMEVIKControl.ALMEVIKUtils.GetWindowsForms();
-                    foreach (IntPtr windowsForm in reciepients)
+                    List<IntPtr> recipients = AlneTia.ALMEVIKControl.ALMEVIKUtils.GetWindowsForms();
+                    foreach (IntPtr windowsForm in recipients)
                     {
                         AlneTia.ALMEVIKControl.ALMEVIKUtils.SendMessage(windowsForm, msgID, IntPtr.Zero, IntPtr.Zero);
                     }
