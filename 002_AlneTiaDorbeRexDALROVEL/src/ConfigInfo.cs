@@ -68,7 +68,7 @@ namespace AlneTia.DorbeRex.DALROVEL {
         /// Used unchanged when the DefaultRepeatInterval element is absent; when present it is
         /// always clamped to the range 25 to 60000.
         /// </summary>
-        private int defaultRepeatInterval = 1200;
+        private int defaultRepeatInterval = RemoteControlCommand.DefaultRepeatInterval;
         
         /// <summary>
         /// コンストラクタ
@@ -204,12 +204,12 @@ namespace AlneTia.DorbeRex.DALROVEL {
                         // raises to 25.
                         int.TryParse( textNode.InnerText, out defaultRepeatInterval);
                         // 不正値 25未満の場合は 25
-                        if (0x19 > defaultRepeatInterval) {
-                            defaultRepeatInterval = 0x19;
+                        if (RemoteControlCommand.MinimumRepeatInterval > defaultRepeatInterval) {
+                            defaultRepeatInterval = RemoteControlCommand.MinimumRepeatInterval;
                         }
                         // 不正値 60秒を超える場合は 60秒
-                        if (0xea60 < defaultRepeatInterval) {
-                            defaultRepeatInterval = 0xea60;
+                        if (RemoteControlCommand.MaximumRepeatInterval < defaultRepeatInterval) {
+                            defaultRepeatInterval = RemoteControlCommand.MaximumRepeatInterval;
                         }
                     }
                 }

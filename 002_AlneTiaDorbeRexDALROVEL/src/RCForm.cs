@@ -281,7 +281,7 @@ namespace AlneTia.DorbeRex.DALROVEL
                 kedapControlMain.SelectForm(this);
 
                 // リモコンコマンド繰返しタイマー
-                this.commandRepeatTimer = new System.Threading.Timer(this.CommandRepeatTimerCallback, null, -1, -1);
+                this.commandRepeatTimer = new System.Threading.Timer(this.CommandRepeatTimerCallback, null, Timeout.Infinite, Timeout.Infinite);
 
                 RCUtilities.OutEndFuncTrace( THIS_METHOD_NAME );
             }
@@ -1121,14 +1121,14 @@ namespace AlneTia.DorbeRex.DALROVEL
                 if (4 < acmndList.Length)
                 {
                     rptWait = int.Parse(acmndList[4]);
-                    if (25 > rptWait)
+                    if (RemoteControlCommand.MinimumRepeatInterval > rptWait)
                     {
-                        rptWait = 25;
+                        rptWait = RemoteControlCommand.MinimumRepeatInterval;
                     }
 
-                    if (60000 < rptWait)
+                    if (RemoteControlCommand.MaximumRepeatInterval < rptWait)
                     {
-                        rptWait = 60000;
+                        rptWait = RemoteControlCommand.MaximumRepeatInterval;
                     }
                 }
 
