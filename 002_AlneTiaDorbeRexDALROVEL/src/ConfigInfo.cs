@@ -365,37 +365,37 @@ namespace AlneTia.DorbeRex.DALROVEL {
                 ImportAPSettings(doc);
 
                 // Configファイルの読み込み
-                XmlDocument doc2 = new XmlDocument();
+                XmlDocument appearanceDoc = new XmlDocument();
                 // Appearance values come from the system file when it exists, otherwise from this
                 // panel's own file; form values below are always read from this panel's file.
                 XmlNode node = doc.SelectSingleNode("ApplicationSetting/ApplicationProperties/SystemSettingPath");
                 if (node != null) {
                     string path = node.InnerText;
                     if (File.Exists(path)) {
-                        doc2.Load(path);
+                        appearanceDoc.Load(path);
                     } else {
                         //Systemのファイルが見つからなかったので、自分自身のXMLを使用
-                        doc2 = doc;
+                        appearanceDoc = doc;
                     }
                 } else {
                     //Systemのファイル指定がないので、自分自身のXMLを使用
-                    doc2 = doc;
+                    appearanceDoc = doc;
                 }
 
                 // 2012/12/03 DEN200番対応 ->
-                XmlNode formFontNode = doc2.SelectSingleNode("ApplicationSetting/AppearanceDefaults/Static/TextFont");
+                XmlNode formFontNode = appearanceDoc.SelectSingleNode("ApplicationSetting/AppearanceDefaults/Static/TextFont");
                 if (formFontNode != null) {
                     // Both fonts share one Font object, so disposing either affects the other.
                     _formFont1 = ALMEVIKUtils.getFont(formFontNode.InnerText, 1.0, null);
                     _formFont2 = _formFont1;
                 }
-                XmlNode textColorNode = doc2.SelectSingleNode("ApplicationSetting/AppearanceDefaults/Static/TextColor");
+                XmlNode textColorNode = appearanceDoc.SelectSingleNode("ApplicationSetting/AppearanceDefaults/Static/TextColor");
                 if (textColorNode != null) {
                     // Color.FromName does not throw on an unknown name; it gives a colour with
                     // zero ARGB components.
                     _colorForeground = Color.FromName(textColorNode.InnerText);
                 }
-                XmlNode backColorNode = doc2.SelectSingleNode("ApplicationSetting/AppearanceDefaults/Static/BackColor");
+                XmlNode backColorNode = appearanceDoc.SelectSingleNode("ApplicationSetting/AppearanceDefaults/Static/BackColor");
                 if (backColorNode != null) {
                     _colorBackground = Color.FromName(backColorNode.InnerText);
                 }

@@ -759,20 +759,19 @@ namespace AlneTia.DorbeRex.DALROVEL
                 else if (eventArg.Command.StartsWith("MoveMenu:"))
                 {
                     // メニュー名の取得
-                    string NextMenu = eventArg.Command;
                     // Example: "MoveMenu:TV" splits into ["MoveMenu", "TV"]. The current menu is
                     // pushed onto the history so FunctionPreMenu can return to it, and then TV
                     // opens on the RC panel. Parts after the second are ignored.
-                    string[] strArray = NextMenu.Split(new char[] { ':' });
-                    if (2 <= strArray.Length)
+                    string[] commandParts = eventArg.Command.Split(new char[] { ':' });
+                    if (2 <= commandParts.Length)
                     {
-                        RCUtilities.OutInfoTrace(THIS_METHOD_NAME + ">> (FunctionMoveMenu)Next Menu=" + strArray[1]);
+                        RCUtilities.OutInfoTrace(THIS_METHOD_NAME + ">> (FunctionMoveMenu)Next Menu=" + commandParts[1]);
 
                         // 現在の画面名をパネル履歴情報に登録
                         _listMenuName.Add(_currentMenuName);
 
                         // メニュー名を使用して移動（上記までで条件チェック済み）
-                        MenuChanger(almevikButtonPanelRC, strArray[1]);
+                        MenuChanger(almevikButtonPanelRC, commandParts[1]);
                     }
                     almevikButtonPanelRC.Decide = false;
                     almevikButtonPanelMain.Decide = false;
@@ -1094,10 +1093,10 @@ namespace AlneTia.DorbeRex.DALROVEL
                 string buttonName = "";
 
                 // コマンドを分割し、項目数が足りない場合はエラー
-                string[] acmndList;
-                acmndList = rcCommand.Split(new char[] { ':' });
+                string[] commandParts;
+                commandParts = rcCommand.Split(new char[] { ':' });
                 // Fewer than four parts means there is no button name; "RC:M:X" has only three.
-                if (4 > acmndList.Length)
+                if (4 > commandParts.Length)
                 {
                     RCUtilities.OutInfoTrace(THIS_METHOD_NAME + ">>Invalid Command");
                     RCUtilities.MsgBox(MsgType.Alert, "リモコン登録が不正です。");
@@ -1107,9 +1106,9 @@ namespace AlneTia.DorbeRex.DALROVEL
                 }
 
                 // コマンド内容を取得
-                makerName = acmndList[1];
-                modelName = acmndList[2];
-                buttonName = acmndList[3];
+                makerName = commandParts[1];
+                modelName = commandParts[2];
+                buttonName = commandParts[3];
 
                 // 繰り返し間隔
                 int rptWait = this._config.DefaultRepeatInterval;
@@ -1118,9 +1117,9 @@ namespace AlneTia.DorbeRex.DALROVEL
                 // Example: "RC:M:X:Power:10" gives 25 and ":90000" gives 60000. A non-number
                 // raises FormatException and a value beyond Int32 raises OverflowException; both
                 // are handled below.
-                if (4 < acmndList.Length)
+                if (4 < commandParts.Length)
                 {
-                    rptWait = int.Parse(acmndList[4]);
+                    rptWait = int.Parse(commandParts[4]);
                     if (RemoteControlCommand.MinimumRepeatInterval > rptWait)
                     {
                         rptWait = RemoteControlCommand.MinimumRepeatInterval;
@@ -1160,14 +1159,14 @@ namespace AlneTia.DorbeRex.DALROVEL
                 RCUtilities.OutInfoTrace(THIS_METHOD_NAME + ">>RemoCon Device ID:" + ((DataInformation)this.Rcinformation[key]).ID.ToString());
 
                 // コールバック関数登録
-                var f = new RemoteControlCallback(ErrorDelegateMethod);
+                var callback = new RemoteControlCallback(ErrorDelegateMethod);
 
                 // ErrorDelegateMethod is the callback passed to RunCommand and only flags device
                 // errors; the ErrorCode that RunCommand returns is checked directly below.
                 RCUtilities.OutInfoTrace(THIS_METHOD_NAME + ">>RemoCon Call ID:" + ((DataInformation)this.Rcinformation[key]).ID.ToString());
 
                 // リモコン指示
-                this.err = this.RcCon.RunCommand(((DataInformation)this.Rcinformation[key]).ID, null, f);
+                this.err = this.RcCon.RunCommand(((DataInformation)this.Rcinformation[key]).ID, null, callback);
 
                 // A failed RunCommand returns before the repeat block, so the timer is not
                 // re-armed and a running repeat ends after this tick.
