@@ -36,10 +36,10 @@ namespace AlneTia.DorbeRex.DALROVEL
                     //他のインスタンスにメッセージを送信してアプリケーションを終了する
                     int msgID = ProgramID;
                     ProgramID = -1;
-                    List<IntPtr> recipients = AlneTia.ALMEVIKControl.ALMEVIKUtils.GetWindowsForms();
+                    List<IntPtr> recipients = ALMEVIKUtils.GetWindowsForms();
                     foreach (IntPtr windowsForm in recipients)
                     {
-                        AlneTia.ALMEVIKControl.ALMEVIKUtils.SendMessage(windowsForm, msgID, IntPtr.Zero, IntPtr.Zero);
+                        ALMEVIKUtils.SendMessage(windowsForm, msgID, IntPtr.Zero, IntPtr.Zero);
                     }
                     Application.Exit();
                     return; 
