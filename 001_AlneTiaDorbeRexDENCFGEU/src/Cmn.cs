@@ -24,10 +24,10 @@ namespace AlneTia.DorbeRex.DENCFGEU
         {
             // Each call builds a new trace object; the log file name follows the executable, e.g.
             // "Tool.exe" gives "Tool.LOG".
-            CustomTrace ogj = new CustomTrace();
-            ogj.TraceSetting(ALMEVIKUtils.DenNoSinLogFolder,
+            CustomTrace trace = new CustomTrace();
+            trace.TraceSetting(ALMEVIKUtils.DenNoSinLogFolder,
                                         Path.GetFileNameWithoutExtension(Application.ExecutablePath) + ".LOG");
-            return ogj;
+            return trace;
         }
 
         /// <summary>

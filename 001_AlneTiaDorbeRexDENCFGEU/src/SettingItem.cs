@@ -54,24 +54,24 @@ namespace AlneTia.DorbeRex.DENCFGEU
             Cmn.In("SettingItem:XmlParser()");
             try
             {
-                SettingItem settingITem = new SettingItem();
+                SettingItem settingItem = new SettingItem();
                 SettingTag settingTag = SettingTag.XmlParser(node);
-                settingITem._settingTag = settingTag;
+                settingItem._settingTag = settingTag;
                 
                 // 現在値の取得
-                if (Inspector.GetCurrentData(ref settingTag, out settingITem._currentData))
+                if (Inspector.GetCurrentData(ref settingTag, out settingItem._currentData))
                 {
                     // 更新マーク
-                    settingITem._modify = true;
+                    settingItem._modify = true;
                 }
 
-                settingITem._settingData = settingTag.GetSettingData();
+                settingItem._settingData = settingTag.GetSettingData();
 
                 // 重複データチェック
-                SettingDataDuplicationCheck(settingITem._currentData, ref settingITem._settingData);
-                settingITem._name = settingTag.NameAttribute;
+                SettingDataDuplicationCheck(settingItem._currentData, ref settingItem._settingData);
+                settingItem._name = settingTag.NameAttribute;
 
-                return settingITem;
+                return settingItem;
             }
             catch (Exception e)
             {
@@ -175,7 +175,7 @@ namespace AlneTia.DorbeRex.DENCFGEU
 
                 //選択データの存在チェック
                 bool existenceFlg = false;
-                foreach (string s in (string[])settingdata)
+                foreach (string s in settingdata)
                 {
                     if (!string.IsNullOrEmpty(s))
                     {
