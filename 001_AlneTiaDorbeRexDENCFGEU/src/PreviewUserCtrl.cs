@@ -52,8 +52,7 @@ namespace AlneTia.DorbeRex.DENCFGEU
 		{
 			// A new instance's _formParent is null, so only a non-null form builds the controls;
 			// the other methods need them.
-			bool flag = this._formParent == form;
-			if (!flag)
+			if (this._formParent != form)
 			{
 				this._formParent = form;
 				this.InitializeComponent();
@@ -97,8 +96,7 @@ namespace AlneTia.DorbeRex.DENCFGEU
 				ConfigInfo instance = ConfigInfo.Instance;
 				// With no instance the grid stays empty, and the sizing below still runs on the
 				// header alone.
-				bool flag = instance != null;
-				if (flag)
+				if (instance != null)
 				{
 					// An empty category on the following rows leaves the group label shown only on
 					// its first row.
@@ -132,20 +130,20 @@ namespace AlneTia.DorbeRex.DENCFGEU
 				}
 				// With the designer widths 175, 153 and 153 the total is 481, so the width is 482;
 				// in a 1000-wide panel, Left becomes (1000-482)/2 = 259.
-				int num = 0;
+				int gridWidth = 0;
 				foreach (DataGridViewColumn dataGridViewColumn in this.dataGridView1.Columns)
 				{
-					num += dataGridViewColumn.Width;
+					gridWidth += dataGridViewColumn.Width;
 				}
-				this.dataGridView1.Width = num + 1;
+				this.dataGridView1.Width = gridWidth + 1;
 				this.dataGridView1.Left = (this.splitContainer1.Panel2.Width - this.dataGridView1.Width) / 2;
 				// The grid has no scroll bars, so its height is the header plus every row, plus 1.
-				int num2 = this.dataGridView1.ColumnHeadersHeight;
+				int gridHeight = this.dataGridView1.ColumnHeadersHeight;
 				foreach (DataGridViewRow dataGridViewRow in this.dataGridView1.Rows)
 				{
-					num2 += dataGridViewRow.Height;
+					gridHeight += dataGridViewRow.Height;
 				}
-				this.dataGridView1.Height = num2 + 1;
+				this.dataGridView1.Height = gridHeight + 1;
 				this.dataGridView1.Top = (this.splitContainer1.Panel2.Height - this.dataGridView1.Height) / 2;
 				// The label ends 10 pixels left of the button, 6 pixels below the button's top.
 				this.labelVersion.Location = new Point(this.btnCfgSP.Location.X - this.labelVersion.Size.Width - 10, this.btnCfgSP.Location.Y + 6);
@@ -160,15 +158,14 @@ namespace AlneTia.DorbeRex.DENCFGEU
 		private void btnCfgSP_Click(object sender, EventArgs e)
 		{
 			// Continue only when gaze input is off or Ctrl is held.
-			bool flag = this.CheckGazeInputMode() && !this.CheckGazeInputDlg();
-			if (!flag)
+			bool blockedByGaze = this.CheckGazeInputMode() && !this.CheckGazeInputDlg();
+			if (!blockedByGaze)
 			{
 				// Scanning stays stopped while the modal dialog is shown and restarts before the
 				// answer is acted on.
 				this._formParent.kedapControlMain_StopControlScan();
 				DialogResult dialogResult = DialogResult.Cancel;
-				bool flag2 = this._formParent.config_CheckAllModifyFlag();
-				if (flag2)
+				if (this._formParent.config_CheckAllModifyFlag())
 				{
 					string text = "支援者用設定を開始するために伝の心を一旦停止します。\n";
 					text += "伝の心設定の変更を保存しますか？\n\n";
@@ -185,11 +182,9 @@ namespace AlneTia.DorbeRex.DENCFGEU
 					dialogResult = ((dialogResult == DialogResult.No) ? DialogResult.Cancel : dialogResult);
 				}
 				this._formParent.kedapControlMain_StartControlScan();
-				bool flag3 = dialogResult != DialogResult.Cancel;
-				if (flag3)
+				if (dialogResult != DialogResult.Cancel)
 				{
-					bool flag4 = dialogResult == DialogResult.Yes;
-					if (flag4)
+					if (dialogResult == DialogResult.Yes)
 					{
 						this._formParent.config_SaveSettings();
 					}
@@ -198,8 +193,7 @@ namespace AlneTia.DorbeRex.DENCFGEU
 						Process process = new Process();
 						process.StartInfo.FileName = Path.Combine(ALMEVIKUtils.DenNoSinProgramFolder, Properties.Settings.Default.DENCFGSP);
 						process.StartInfo.Arguments = "den";
-						bool flag5 = !process.Start();
-						if (flag5)
+						if (!process.Start())
 						{
 							MessageBox.Show(Resources.strErrCFGSPNotStart, Resources.strCaption, MessageBoxButtons.OK, MessageBoxIcon.Hand);
 						}
@@ -216,9 +210,9 @@ namespace AlneTia.DorbeRex.DENCFGEU
 						MessageBox.Show(Resources.strErrCFGSPNoFile, Resources.strCaption, MessageBoxButtons.OK, MessageBoxIcon.Hand);
 						ALMEVIKUtils.OutputExceptionLog(exc);
 					}
-					catch (Exception exc2)
+					catch (Exception exc)
 					{
-						ALMEVIKUtils.OutputExceptionLog(exc2);
+						ALMEVIKUtils.OutputExceptionLog(exc);
 					}
 				}
 			}
@@ -241,17 +235,14 @@ namespace AlneTia.DorbeRex.DENCFGEU
 		private bool CheckGazeInputDlg()
 		{
 			// Rechecking the mode lets this method decide on its own.
-			bool flag = !this.CheckGazeInputMode();
 			bool result;
-			if (flag)
+			if (!this.CheckGazeInputMode())
 			{
 				result = false;
 			}
 			else
 			{
-				// 17 is the Ctrl virtual key.
-				bool flag2 = 32768 == (PreviewUserCtrl.GetKeyState(17) & 32768);
-				if (flag2)
+				if (32768 == (PreviewUserCtrl.GetKeyState((int)Keys.ControlKey) & 32768))
 				{
 					result = true;
 				}
@@ -266,8 +257,7 @@ namespace AlneTia.DorbeRex.DENCFGEU
 
 		protected override void Dispose(bool disposing)
 		{
-			bool flag = disposing && this.components != null;
-			if (flag)
+			if (disposing && this.components != null)
 			{
 				this.components.Dispose();
 			}
