@@ -292,7 +292,7 @@ namespace AlneTia.DorbeRex.DENCFGEU
             {
                 // Repeat events go only to the current settings control; on the preview they are
                 // ignored.
-                this._ucCurrent.RepeatCommand((RepeatEventArgs)e);
+                this._ucCurrent.RepeatCommand(e);
             }
 
             Cmn.Out("SettingAPForm:almevikButtonPanelMain_Repeat():END");
@@ -310,10 +310,10 @@ namespace AlneTia.DorbeRex.DENCFGEU
             try
             {
                 //フォームを画面サイズに設定
-                Rectangle _rect = Screen.GetBounds(new Point(0, 0));
+                Rectangle screenBounds = Screen.GetBounds(new Point(0, 0));
                 // The form takes the bounds of the screen containing (0,0). On a 1920x1080 screen
                 // that gives a 1920x1080 form, overriding the designer's 1018x736 client size.
-                this.Size = new Size(_rect.Width, _rect.Height);
+                this.Size = new Size(screenBounds.Width, screenBounds.Height);
 
                 // フォームの表示位置設定
                 this.Left = 0;
@@ -384,16 +384,16 @@ namespace AlneTia.DorbeRex.DENCFGEU
                         {
                             // If DenComeBack or RequestFinishSystem throws, an error box is shown,
                             // and the form still closes because e.Cancel stays false.
-                            AlneTia.DorbeRex.DENCFGEU.ShutdownCtrl.DenComeBack();
+                            ShutdownCtrl.DenComeBack();
                             kedapControlMain.RequestFinishSystem();
                         }
                         catch
                         {
                             // The same resource text serves as both the message and the help text
                             // of the box.
-                            StringBuilder _messageborder = new StringBuilder();
-                            _messageborder.Append(DENCFGEU.Properties.Resources.strRebootErr);
-                            ALMEVIKUtils.ConfirmMessageBox(this, DENCFGEU.Properties.Resources.strCaption, _messageborder.ToString(), 0, (_messageborder.ToString()));
+                            StringBuilder message = new StringBuilder();
+                            message.Append(DENCFGEU.Properties.Resources.strRebootErr);
+                            ALMEVIKUtils.ConfirmMessageBox(this, DENCFGEU.Properties.Resources.strCaption, message.ToString(), 0, (message.ToString()));
                         }
                     }
                     else if (ALMEVIKUtils.YesNoMessageBox(this,
@@ -473,7 +473,7 @@ namespace AlneTia.DorbeRex.DENCFGEU
         /// <returns>同じならTrue、違うならFalse</returns>
         public static bool StrCompare(String s1, String s2)
         {
-            if ((s1 == null) || (s1 == null))
+            if ((s1 == null) || (s2 == null))
             {
                 return false;
             }
