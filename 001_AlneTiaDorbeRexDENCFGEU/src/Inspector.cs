@@ -41,17 +41,17 @@ namespace AlneTia.DorbeRex.DENCFGEU {
                     // comma is looked up, e.g. "Meiryo,12" looks up "12". A value with no comma
                     // throws and is caught below, leaving result empty.
                     string line = (string)cur["1"];
-                    string[] gcf = line.Split(',');
+                    string[] fontParts = line.Split(',');
 
-                    Hashtable x = new Hashtable();
-                    x.Add("1", gcf[1]);
+                    Hashtable sizeValue = new Hashtable();
+                    sizeValue.Add("1", fontParts[1]);
 
-                    result = items.GetItemTextByValue(ref x);
+                    result = items.GetItemTextByValue(ref sizeValue);
                     if (String.IsNullOrEmpty(result))
                     {
                         // When no item matches the size, the raw size text is shown so the editor
                         // still displays the stored number.
-                        result = gcf[1];
+                        result = fontParts[1];
                     }
                 }
                 else
@@ -249,10 +249,10 @@ namespace AlneTia.DorbeRex.DENCFGEU {
         public static string NewFontSize(ref Hashtable hs, String val)
         {
             Cmn.In("Inspector:NewFontSize()");
-            String dname = (String)hs["1"];
-            String[] ds = dname.Split(',');
+            String fontSetting = (String)hs["1"];
+            String[] fontParts = fontSetting.Split(',');
             StringBuilder sb = new StringBuilder();
-            sb.Append(ds[0]);
+            sb.Append(fontParts[0]);
             sb.Append(",");
             sb.Append(val);
 
@@ -264,11 +264,11 @@ namespace AlneTia.DorbeRex.DENCFGEU {
         private static bool FontSize(ref Hashtable hs, out string value)
         {
             Cmn.In("Inspector:FontSize()");
-            String dname = (String)hs["1"];
-            String[] ds = dname.Split(',');
-            value = ds[1];
+            String fontSetting = (String)hs["1"];
+            String[] fontParts = fontSetting.Split(',');
+            value = fontParts[1];
 
-            Cmn.Out("Inspector:FontSize():Ret=" + ds[1]);
+            Cmn.Out("Inspector:FontSize():Ret=" + fontParts[1]);
 
             // Returning false marks the value as not corrected, since the size is taken as stored
             // and only its display text is produced here.
@@ -302,7 +302,7 @@ namespace AlneTia.DorbeRex.DENCFGEU {
                 {
                     // With no matching item the speed is shown divided by 1000, so 1500 shows as
                     // "1.5".
-                    double dval = ((double)spd) / 1000.0;
+                    double dval = spd / 1000.0;
                     value = dval.ToString();
                 }
                 else
@@ -601,14 +601,14 @@ namespace AlneTia.DorbeRex.DENCFGEU {
         public static ItemTag XmlParser(XmlElement element)
         {
             Cmn.In("ItemTag:XmlParser()");
-            ItemTag setting = new ItemTag();
+            ItemTag itemTag = new ItemTag();
             try
             {
                 // Item:Text
                 XmlNode node = element.SelectSingleNode("Text");
                 if (node != null)
                 {
-                    setting.Text = node.InnerText;
+                    itemTag.Text = node.InnerText;
                 }
                 // Item:Value
                 XmlNodeList values = element.SelectNodes("Value");
@@ -616,7 +616,7 @@ namespace AlneTia.DorbeRex.DENCFGEU {
                 {
                     // A Value without a ReferID attribute is stored under the empty-string key,
                     // since GetAttribute returns an empty string for a missing attribute.
-                    setting._values.Add(el.GetAttribute("ReferID"), el.InnerText);
+                    itemTag._values.Add(el.GetAttribute("ReferID"), el.InnerText);
                 }
             }
             catch (Exception ex)
@@ -624,7 +624,7 @@ namespace AlneTia.DorbeRex.DENCFGEU {
                 Cmn.ExceptionHandler(ex, "ItemTag:XmlParser()");
             }
             Cmn.Out("ItemTag:XmlParser():END");
-            return setting;
+            return itemTag;
         }
 
         //
@@ -639,10 +639,10 @@ namespace AlneTia.DorbeRex.DENCFGEU {
                 {
                     if (Text != null)
                     {
-                        XmlElement elpos = doc.CreateElement("Text");
-                        XmlText xtpos = doc.CreateTextNode(Text);
-                        elpos.AppendChild(xtpos);
-                        item.AppendChild(elpos);
+                        XmlElement element = doc.CreateElement("Text");
+                        XmlText textNode = doc.CreateTextNode(Text);
+                        element.AppendChild(textNode);
+                        item.AppendChild(element);
                     }
                     if (_values.Count > 0)
                     {
@@ -651,11 +651,11 @@ namespace AlneTia.DorbeRex.DENCFGEU {
                             string value = (string)_values[id];
                             if (value != null)
                             {
-                                XmlElement elpos = doc.CreateElement("Value");
-                                XmlText xtpos = doc.CreateTextNode(value);
-                                elpos.AppendChild(xtpos);
-                                elpos.SetAttribute("ReferID", id);
-                                item.AppendChild(elpos);
+                                XmlElement element = doc.CreateElement("Value");
+                                XmlText textNode = doc.CreateTextNode(value);
+                                element.AppendChild(textNode);
+                                element.SetAttribute("ReferID", id);
+                                item.AppendChild(element);
                             }
                         }
                     }
