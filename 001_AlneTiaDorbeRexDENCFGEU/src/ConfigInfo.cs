@@ -251,7 +251,7 @@ namespace AlneTia.DorbeRex.DENCFGEU
       // No resolver is set, so external entities and DTD references in the settings file are not
       // fetched while loading.
       xdoc.XmlResolver = null;
-      bool xok = true;
+      bool loaded = true;
       try
       {
         // A file that does not parse or does not exist is restored below. Any other failure, such
@@ -262,10 +262,10 @@ namespace AlneTia.DorbeRex.DENCFGEU
       catch (Exception ex) when (ex is XmlException || ex is FileNotFoundException)
       { 
         // 無いとき、上書き破壊されているとき
-        xok = false;
+        loaded = false;
         Cmn.Out("Initialize() : DENCFGEU.XMLのLOADで例外が発生しました。 ");
       }
-      if (xok == false)
+      if (loaded == false)
       {
         // Recovery prefers the last good backup. It falls back to the shipped default copy only
         // when no backup exists yet.
@@ -274,20 +274,18 @@ namespace AlneTia.DorbeRex.DENCFGEU
         {
           backFile = Path.Combine(ALMEVIKUtils.DenNoSinProgramFolder, @"DEFAULT\_DENCFGEU.XML");
         }
-        string backFile2 = _configFilePath;
         // This overwrites the broken local file, so the second Load below reads the restored copy
         // and not the broken one.
-        File.Copy(backFile, backFile2, true);
+        File.Copy(backFile, _configFilePath, true);
         Cmn.Out("例外が発生したためDENCFGEU.XMLを作成しました。");
       }
       else
       {
         // 成功したらバックアップを作成する
-        string bakFile = _configFilePath;
-        string bakFile2 = Path.Combine(ALMEVIKUtils.DenNoSinDataFolder, "bakDENCFGEU.XML");
+        string bakFile = Path.Combine(ALMEVIKUtils.DenNoSinDataFolder, "bakDENCFGEU.XML");
         // The backup is refreshed only after a successful load, so it always holds a file that
         // parsed at least once.
-        File.Copy(bakFile, bakFile2, true);
+        File.Copy(_configFilePath, bakFile, true);
       }
       try
       {
@@ -669,8 +667,7 @@ namespace AlneTia.DorbeRex.DENCFGEU
       }
       else
       {
-        string msg = "「声の性別」の値を取得できません。";
-        Cmn.Trace(msg, CustomTraceCategory.Variable);
+        Cmn.Trace("「声の性別」の値を取得できません。", CustomTraceCategory.Variable);
         return false;
       }
 
@@ -682,8 +679,7 @@ namespace AlneTia.DorbeRex.DENCFGEU
       }
       else
       {
-        string msg = "「読上げ速度」の値を取得できません。";
-        Cmn.Trace(msg, CustomTraceCategory.Variable);
+        Cmn.Trace("「読上げ速度」の値を取得できません。", CustomTraceCategory.Variable);
         return false;
       }
 
@@ -695,8 +691,7 @@ namespace AlneTia.DorbeRex.DENCFGEU
       }
       else
       {
-        string msg = "「声の高さ」の値を取得できません。";
-        Cmn.Trace(msg, CustomTraceCategory.Variable);
+        Cmn.Trace("「声の高さ」の値を取得できません。", CustomTraceCategory.Variable);
         return false;
       }
 
@@ -708,8 +703,7 @@ namespace AlneTia.DorbeRex.DENCFGEU
       }
       else
       {
-        string msg = "「読上げ音量」の値を取得できません。";
-        Cmn.Trace(msg, CustomTraceCategory.Variable);
+        Cmn.Trace("「読上げ音量」の値を取得できません。", CustomTraceCategory.Variable);
         return false;
       }
 
