@@ -721,7 +721,7 @@ namespace AlneTia.DorbeRex.DENCFGEU
     /// <summary>
     /// 音読設定情報
     /// </summary>
-    public ReadInfo ReadInfo1
+    public ReadInfo CurrentReadInfo
     {
       get { return _readInfo; }
     }

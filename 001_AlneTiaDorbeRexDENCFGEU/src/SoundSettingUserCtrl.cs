@@ -1,7 +1,7 @@
 /*
  * Read-voice settings screen. Besides picking and changing its settings it reads the sample text
  * (FunctionalItem:ReadSample) with the chosen voice: ConfigInfo.ReadoutValueUpdate turns the chosen
- * voice, speed, pitch and volume into numbers (ReadInfo1), these are written into the sound
+ * voice, speed, pitch and volume into numbers (CurrentReadInfo), these are written into the sound
  * settings file (Properties.Settings SoundSettingFile, where the speech host takes its voice values)
  * through the settings' own Refers, and the KEDAPControl asks for the readout. The file as it was
  * before the first trial is kept; PostProcessing puts it back, so the file again holds the saved
@@ -73,7 +73,7 @@ namespace AlneTia.DorbeRex.DENCFGEU
                     {
                         this._soundFileBackup = File.ReadAllBytes(SoundSettingFilePath);
                     }
-                    ConfigInfo.ReadInfo info = config.ReadInfo1;
+                    ConfigInfo.ReadInfo info = config.CurrentReadInfo;
                     WriteVoiceValue(config.ReadVoiceType, info.Kind);
                     WriteVoiceValue(config.ReadSpeedType, info.Speed);
                     WriteVoiceValue(config.ReadVoicePitch, info.Pitch);
