@@ -178,8 +178,7 @@ namespace AlneTia.ALMEVIKControl
 			System.Xml.XmlElement elem = Query(key);
 			if (elem != null)
 			{
-				string s = elem.InnerText;
-				return s;
+				return elem.InnerText;
 			}
 			return null;
 		}
@@ -199,8 +198,7 @@ namespace AlneTia.ALMEVIKControl
 					string imageName = elem.InnerText;
 					try
 					{
-						System.Drawing.Image image = System.Drawing.Image.FromFile(imageName);
-						return image;
+						return System.Drawing.Image.FromFile(imageName);
 					}
 					catch (Exception) { return null; }
 				}
