@@ -247,10 +247,10 @@ namespace AlneTia.ALMEVIKControl
                     XmlElement itemSetting = (XmlElement)itemNode.SelectSingleNode("MenuItem");
                     SettingInfoManager settings = new SettingInfoManager(null, itemSetting, null);
 
-                    menuItemText = (string)settings.QueryString("Text");
-                    Image image = (Image)settings.QueryImage("Image");
-                    helpText = (string)settings.QueryString("HelpText");
-                    readoutText = (string)settings.QueryString("ReadoutText");
+                    menuItemText = settings.QueryString("Text");
+                    Image image = settings.QueryImage("Image");
+                    helpText = settings.QueryString("HelpText");
+                    readoutText = settings.QueryString("ReadoutText");
 
                     helpTexts.Add(helpText);
                     readoutTexts.Add(readoutText);
@@ -373,7 +373,7 @@ namespace AlneTia.ALMEVIKControl
         /// </summary>
         public void ShowLayout2(Control sender, PopupLayout layout)
         {
-			Rectangle s = Screen.PrimaryScreen.Bounds ;
+			Rectangle screenBounds = Screen.PrimaryScreen.Bounds ;
             switch (layout)
             {
                 case PopupLayout.UP:
@@ -395,7 +395,7 @@ namespace AlneTia.ALMEVIKControl
                 case PopupLayout.RIGHT:
                     this.Show(sender, new Point(sender.Size.Width, 0));
                     this.Show(sender, new Point(sender.Size.Width, 0));
-                    if (this.Right > s.Width)
+                    if (this.Right > screenBounds.Width)
                     {
                         this.Left = Screen.PrimaryScreen.WorkingArea.Width - this.Width;
                     }
