@@ -30,7 +30,7 @@ namespace AlneTia.ALMEVIKControl
             private IKEDAPControl apControl;
 
             [DllImport("user32")]
-            private static extern int CreateCaret(IntPtr hWnd, IntPtr hBitmap, int nWidthm, int nHeight);
+            private static extern int CreateCaret(IntPtr hWnd, IntPtr hBitmap, int nWidth, int nHeight);
 
             [DllImport("user32")]
             private static extern int ShowCaret(IntPtr hWnd);
