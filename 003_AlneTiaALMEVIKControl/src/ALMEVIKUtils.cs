@@ -406,9 +406,7 @@ namespace AlneTia.ALMEVIKControl
                 // catch then returns null. Null is also returned when no application setting has
                 // been set.
                 String path = "Forms/Form[@Name='" + name + "']";
-                System.Xml.XmlElement ele =
-                    (System.Xml.XmlElement)GetApplicationSetting().SelectSingleNode(path);
-                return ele;
+                return (System.Xml.XmlElement)GetApplicationSetting().SelectSingleNode(path);
             }
             catch (Exception)
             {
@@ -426,9 +424,7 @@ namespace AlneTia.ALMEVIKControl
         {
             try
             {
-                System.Xml.XmlElement ele =
-                    (System.Xml.XmlElement)GetFormSetting(formName).SelectSingleNode("Controls/node()[@Name='" + controlName + "']");
-                return ele;
+                return (System.Xml.XmlElement)GetFormSetting(formName).SelectSingleNode("Controls/node()[@Name='" + controlName + "']");
             }
             catch (Exception)
             {
