@@ -1067,12 +1067,12 @@ namespace AlneTia.ALMEVIKControl
             IntPtr tidTarget = GetWindowThreadProcessId(GetForegroundWindow(), 0);
             IntPtr tidCaller = GetWindowThreadProcessId(formHandle, 0);
             AttachThreadInput(tidCaller, tidTarget, 1);
-            Int32 tmpTimeout = 0;
+            Int32 savedTimeout = 0;
             Int32 newTimeout = 0;
             // The user's current lock timeout is saved first so the system-wide setting can be put
             // back afterwards. If an exception escaped between these calls, the timeout would stay
             // at 0.
-            SystemParametersInfo(SPI_GETFOREGROUNDLOCKTIMEOUT, 0, ref tmpTimeout, 0);
+            SystemParametersInfo(SPI_GETFOREGROUNDLOCKTIMEOUT, 0, ref savedTimeout, 0);
             SystemParametersInfo(SPI_SETFOREGROUNDLOCKTIMEOUT, 0, new IntPtr(newTimeout), 0);
             SetForegroundWindow(formHandle);
             SetActiveWindow(formHandle);
@@ -1088,7 +1088,7 @@ namespace AlneTia.ALMEVIKControl
                 }
                 SendMessage(controlHandle, WM_SETFOCUS, lastFocusedWindow, IntPtr.Zero);
             }
-            SystemParametersInfo(SPI_SETFOREGROUNDLOCKTIMEOUT, 0, new IntPtr(tmpTimeout), 0);
+            SystemParametersInfo(SPI_SETFOREGROUNDLOCKTIMEOUT, 0, new IntPtr(savedTimeout), 0);
             AttachThreadInput(tidCaller, tidTarget, 0);
 
             m_Trace.TraceOut("ALMEVIKUtils:\tForceActivateWindow():End", AlneTia.DenUtil.CustomTraceCategory.RetValue);
