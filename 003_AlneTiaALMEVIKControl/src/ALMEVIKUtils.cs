@@ -369,7 +369,7 @@ namespace AlneTia.ALMEVIKControl
             return Color.FromArgb(r, g, b);
         }
 
-        #region destributing of XMLnodes
+        #region distributing of XML nodes
         private static System.Xml.XmlElement systemSetting = null;
         private static System.Xml.XmlElement applicationSetting = null;
 
@@ -478,7 +478,7 @@ namespace AlneTia.ALMEVIKControl
 
             return list;
         }
-        #endregion // end of destributing of XMLnodes
+        #endregion // end of distributing of XML nodes
 
 
         #region application properties
@@ -1425,7 +1425,7 @@ namespace AlneTia.ALMEVIKControl
         /// <returns>文字盤の Process オブジェクト。</returns>
         public static Process InvokeSoftwareKeyboard()
         {
-            Process keybordProcess = new Process();
+            Process keyboardProcess = new Process();
 
             String programName = GetApplicationPropertyString("KeyboardProgramName");
             String path = (programName == null) ? null : System.IO.Path.Combine(DenNoSinProgramFolder, programName);
@@ -1436,13 +1436,13 @@ namespace AlneTia.ALMEVIKControl
             }
             try
             {
-                keybordProcess.StartInfo.FileName = path;
-                if (keybordProcess.Start())
+                keyboardProcess.StartInfo.FileName = path;
+                if (keyboardProcess.Start())
                 {
                     // Blocks until the keyboard's message loop is idle. WaitForInputIdle throws if
                     // the program has no GUI, and that error is rethrown below as
                     // ApplicationException.
-                    keybordProcess.WaitForInputIdle();
+                    keyboardProcess.WaitForInputIdle();
                 }
                 else
                 {
@@ -1457,7 +1457,7 @@ namespace AlneTia.ALMEVIKControl
                 throw new ApplicationException("文字盤に問題が発生しました。", ex);
             }
 
-            return keybordProcess;
+            return keyboardProcess;
 
         }
 
@@ -1466,9 +1466,9 @@ namespace AlneTia.ALMEVIKControl
         /// </summary>
         /// 
         /// <returns>文字盤の Process オブジェクト。</returns>
-        public static Process InvokeSoftwareKeyboard(ALMEVIKKeyboardType nKeybordType)
+        public static Process InvokeSoftwareKeyboard(ALMEVIKKeyboardType nKeyboardType)
         {
-            Process keybordProcess = new Process();
+            Process keyboardProcess = new Process();
 
             String programName = GetApplicationPropertyString("KeyboardProgramName");
             String path = (programName == null) ? null : System.IO.Path.Combine(DenNoSinProgramFolder, programName);
@@ -1479,11 +1479,11 @@ namespace AlneTia.ALMEVIKControl
             }
             try
             {
-                keybordProcess.StartInfo.FileName = path;
-                keybordProcess.StartInfo.Arguments = ((int)nKeybordType).ToString();
-                if (keybordProcess.Start())
+                keyboardProcess.StartInfo.FileName = path;
+                keyboardProcess.StartInfo.Arguments = ((int)nKeyboardType).ToString();
+                if (keyboardProcess.Start())
                 {
-                    keybordProcess.WaitForInputIdle();
+                    keyboardProcess.WaitForInputIdle();
                 }
                 else
                 {
@@ -1496,20 +1496,20 @@ namespace AlneTia.ALMEVIKControl
                 throw new ApplicationException("文字盤に問題が発生しました。", ex);
             }
 
-            return keybordProcess;
+            return keyboardProcess;
 
         }
 
         public static Process InvokeSoftwareKeyboard(
-                                        ALMEVIKKeyboardType nKeybordType,
-                                        ALMEVIKKeyboardSize nKeybordSize,
-                                        ALMEVIKKeyboardMoveEnable bKeybordMove,
+                                        ALMEVIKKeyboardType nKeyboardType,
+                                        ALMEVIKKeyboardSize nKeyboardSize,
+                                        ALMEVIKKeyboardMoveEnable bKeyboardMove,
                                         ALMEVIKKeyboardIEMenuEnable bIEMenu,
                                         ALMEVIKKeyboardSendButtonEnable bSendButton,
                                         ALMEVIKKeyboardDenApplicationEnable bDenApplication
                                         )
         {
-            Process keybordProcess = new Process();
+            Process keyboardProcess = new Process();
 
             String programName = GetApplicationPropertyString("KeyboardProgramName");
             String path = (programName == null) ? null : System.IO.Path.Combine(DenNoSinProgramFolder, programName);
@@ -1520,18 +1520,18 @@ namespace AlneTia.ALMEVIKControl
             }
             try
             {
-                keybordProcess.StartInfo.FileName = path;
+                keyboardProcess.StartInfo.FileName = path;
                 // Arguments are positional integers separated by spaces, so the keyboard program
                 // depends on this exact order.
-                keybordProcess.StartInfo.Arguments = ((int)nKeybordType).ToString() + " " +
-                                                ((int)nKeybordSize).ToString() + " " +
-                                                ((int)bKeybordMove).ToString() + " " +
+                keyboardProcess.StartInfo.Arguments = ((int)nKeyboardType).ToString() + " " +
+                                                ((int)nKeyboardSize).ToString() + " " +
+                                                ((int)bKeyboardMove).ToString() + " " +
                                                 ((int)bIEMenu).ToString() + " " +
                                                 ((int)bSendButton).ToString() + " " +
                                                 ((int)bDenApplication).ToString();
-                if (keybordProcess.Start())
+                if (keyboardProcess.Start())
                 {
-                    keybordProcess.WaitForInputIdle();
+                    keyboardProcess.WaitForInputIdle();
                 }
                 else
                 {
@@ -1544,21 +1544,21 @@ namespace AlneTia.ALMEVIKControl
                 throw new ApplicationException("文字盤に問題が発生しました。", ex);
             }
 
-            return keybordProcess;
+            return keyboardProcess;
 
         }
 
         public static Process InvokeSoftwareKeyboard(
-                                        ALMEVIKKeyboardType nKeybordType,
-                                        ALMEVIKKeyboardSize nKeybordSize,
-                                        ALMEVIKKeyboardMoveEnable bKeybordMove,
+                                        ALMEVIKKeyboardType nKeyboardType,
+                                        ALMEVIKKeyboardSize nKeyboardSize,
+                                        ALMEVIKKeyboardMoveEnable bKeyboardMove,
                                         ALMEVIKKeyboardIEMenuEnable bIEMenu,
                                         ALMEVIKKeyboardSendButtonEnable bSendButton,
                                         ALMEVIKKeyboardDenApplicationEnable bDenApplication,
                                         ALMEVIKKeyboardVoiceBD bVoiceBD
                                         )
         {
-            Process keybordProcess = new Process();
+            Process keyboardProcess = new Process();
 
             String programName = GetApplicationPropertyString("KeyboardProgramName");
             String path = (programName == null) ? null : System.IO.Path.Combine(DenNoSinProgramFolder, programName);
@@ -1569,17 +1569,17 @@ namespace AlneTia.ALMEVIKControl
             }
             try
             {
-                keybordProcess.StartInfo.FileName = path;
-                keybordProcess.StartInfo.Arguments = ((int)nKeybordType).ToString() + " " +
-                                                ((int)nKeybordSize).ToString() + " " +
-                                                ((int)bKeybordMove).ToString() + " " +
+                keyboardProcess.StartInfo.FileName = path;
+                keyboardProcess.StartInfo.Arguments = ((int)nKeyboardType).ToString() + " " +
+                                                ((int)nKeyboardSize).ToString() + " " +
+                                                ((int)bKeyboardMove).ToString() + " " +
                                                 ((int)bIEMenu).ToString() + " " +
                                                 ((int)bSendButton).ToString() + " " +
                                                 ((int)bDenApplication).ToString() + " " +
                                                 ((int)bVoiceBD).ToString();
-                if (keybordProcess.Start())
+                if (keyboardProcess.Start())
                 {
-                    keybordProcess.WaitForInputIdle();
+                    keyboardProcess.WaitForInputIdle();
                 }
                 else
                 {
@@ -1592,7 +1592,7 @@ namespace AlneTia.ALMEVIKControl
                 throw new ApplicationException("文字盤に問題が発生しました。", ex);
             }
 
-            return keybordProcess;
+            return keyboardProcess;
 
         }
 
