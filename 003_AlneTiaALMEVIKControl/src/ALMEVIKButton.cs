@@ -71,7 +71,7 @@ namespace AlneTia.ALMEVIKControl
         protected bool selected;
         protected bool scaled;
 
-        protected double selectScale = 1.0;
+        protected double selectScale = SelectScaleDefault;
         protected double bottomButtonHeightRatio = 1.0;
         protected double scaleRatio = 1.0;
 
@@ -437,7 +437,7 @@ namespace AlneTia.ALMEVIKControl
             }
             // The scaled bitmap is the selected image enlarged by SelectScale. A selected image is
             // derived from the normal image when none is configured.
-            if (selectedImage != null && SelectScale != 1.0)
+            if (selectedImage != null && SelectScale != SelectScaleDefault)
             {
                 int newWidth = (int)(selectedImage.Width * SelectScale);
                 int newHeight = (int)(selectedImage.Height * SelectScale);
@@ -548,7 +548,7 @@ namespace AlneTia.ALMEVIKControl
 
                     // The enlarged font and image are used only when the button actually grows by
                     // SelectScale. Otherwise the sized font and the selected image are shown.
-                    if ((scaleType != BtnScaleType.NONE) && (SelectScale != 1.0))
+                    if ((scaleType != BtnScaleType.NONE) && (SelectScale != SelectScaleDefault))
                     {
                         if (ScaleTextFont != null)
                         {
@@ -587,7 +587,7 @@ namespace AlneTia.ALMEVIKControl
                         newY = (int)(this.defaultPosition.Y - (this.defaultSize.Height * (this.scaleRatio - 1)));
                     }
 
-                    if ((scaleType != BtnScaleType.NONE) && (SelectScale != 1.0))
+                    if ((scaleType != BtnScaleType.NONE) && (SelectScale != SelectScaleDefault))
                     {
                         // Only a forward scan centres the grown button horizontally on its default
                         // left edge. The left clamp runs before the right clamp, so when the
