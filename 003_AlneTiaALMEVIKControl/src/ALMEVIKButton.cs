@@ -457,8 +457,7 @@ namespace AlneTia.ALMEVIKControl
             // OnPaint draws a gray outline instead.
             if (button1.Image != null)
             {
-                FlatButtonAppearance flatApp = button1.FlatAppearance;
-                flatApp.BorderSize = 0;
+                button1.FlatAppearance.BorderSize = 0;
             }
 
             this.button1.HasFrame = settingManager.QueryBool("HasFrame");
@@ -1083,14 +1082,14 @@ namespace AlneTia.ALMEVIKControl
                     brush.Color = frameColor;
                     // The frame thickness is 15% of the shorter side. A 200x100 button gets
                     // 15-pixel bars on all four sides.
-                    int f = (int)(Math.Min(w, h) * frameWidthRatio);
-                    Rectangle rect = new Rectangle(1, 1, f, h-2);
+                    int frameWidth = (int)(Math.Min(w, h) * frameWidthRatio);
+                    Rectangle rect = new Rectangle(1, 1, frameWidth, h-2);
                     g.FillRectangle(brush, rect);
-                    rect = new Rectangle(1, 1, w-2, f);
+                    rect = new Rectangle(1, 1, w-2, frameWidth);
                     g.FillRectangle(brush, rect);
-                    rect = new Rectangle(w - f, 1, f, h-2);
+                    rect = new Rectangle(w - frameWidth, 1, frameWidth, h-2);
                     g.FillRectangle(brush, rect);
-                    rect = new Rectangle(1, h - f, w-2, f);
+                    rect = new Rectangle(1, h - frameWidth, w-2, frameWidth);
                     g.FillRectangle(brush, rect);
                 }
                 if (hasUparrow)
@@ -1100,11 +1099,11 @@ namespace AlneTia.ALMEVIKControl
                     // The arrow is a triangle at the top centre. Its height is 15% of the button
                     // height and its base is twice that height. A height of 100 gives a base of 30
                     // and a height of 15.
-                    int f = (int)(h*frameWidthRatio);
-                    int ff = f*2;
+                    int arrowHeight = (int)(h*frameWidthRatio);
+                    int arrowBase = arrowHeight*2;
                     ps[0] = ps[3] = new Point(w/2, 0);
-                    ps[1] = new Point(w/2 - (ff/2), f);
-                    ps[2] = new Point(w/2 + (ff/2), f);
+                    ps[1] = new Point(w/2 - (arrowBase/2), arrowHeight);
+                    ps[2] = new Point(w/2 + (arrowBase/2), arrowHeight);
                     g.FillPolygon(brush, ps);
                 }
                 pen.Dispose();
