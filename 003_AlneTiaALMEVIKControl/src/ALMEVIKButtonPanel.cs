@@ -1490,8 +1490,8 @@ namespace AlneTia.ALMEVIKControl
                 // give a divisor of 5, a unit width of 120 and a left offset of 60.
                 if (this.scalable && this.scale > 1)
                 {
-                    drawWidth = (double)(drawWidth + (this.scale - 1) * 2);
-                    drawHeight = (double)(drawHeight + (this.scale - 1) * 2);
+                    drawWidth = drawWidth + (this.scale - 1) * 2;
+                    drawHeight = drawHeight + (this.scale - 1) * 2;
                 }
                 else
                 {
