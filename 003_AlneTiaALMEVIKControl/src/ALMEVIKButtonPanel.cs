@@ -295,7 +295,7 @@ namespace AlneTia.ALMEVIKControl
 
         #region Field
         private ALMEVIKButton.BtnScaleType scaleType;
-        private double selectScale = 1;
+        private double selectScale = ALMEVIKButton.SelectScaleDefault;
         protected bool RepeatStop;  //最後のコマンドが繰り返し実行を許可するかを判定するフラグ
         private bool decide = false;  // スキャンキーの決定スイッチが押されたかを判定するフラグ
         protected bool ResumeCancel;  //前回スキャンポイントへ戻るかを判定するフラグ
@@ -680,7 +680,7 @@ namespace AlneTia.ALMEVIKControl
             button.SelectScale = this.SelectScale;
             // The bottom-row height ratio is set on the button only when selection scaling is
             // active and every row is on screen.
-            if (this.SelectScale != 1 && this.arrangeSize.Height == this.displaySize.Height &&
+            if (this.SelectScale != ALMEVIKButton.SelectScaleDefault && this.arrangeSize.Height == this.displaySize.Height &&
                 y == this.arrangeSize.Height - 1)
             {
                 button.BottomButtonHeightRatio = this.bottomButtonHeightRatio;
@@ -1160,7 +1160,7 @@ namespace AlneTia.ALMEVIKControl
             ALMEVIKButton button = this.buttons[this.scanningCol][this.scanningRow];
             //2行ボタンパネルのときだけ拡大機能を有効にする
             bool DoScale = (this.displaySize.Height != 2) || (this.scanningRow == 0);
-            button.SetSelected(true, (this.scalable || (button.SelectScale != 1)) ? true : false, this.ForwardScan(), DoScale,
+            button.SetSelected(true, this.scalable || (button.SelectScale != ALMEVIKButton.SelectScaleDefault), this.ForwardScan(), DoScale,
                                this.Width, this.Height, this.m_ScanDirectionForward);
             this.scaling = this.scalable;
             this.selectedButtons.Add(button);
@@ -1235,7 +1235,7 @@ namespace AlneTia.ALMEVIKControl
                         button.Selected = false;
                         button.Scaled = false;
                     }
-                    button.SetSelected(true, (button.SelectScale != 1) ? true : false,
+                    button.SetSelected(true, button.SelectScale != ALMEVIKButton.SelectScaleDefault,
                         false, false,
                         this.Width, this.Height, this.m_ScanDirectionForward);  //スキャン状態の反転は行わないため、末尾でfalse
                     this.selectedButtons.Add(button);
@@ -1337,8 +1337,8 @@ namespace AlneTia.ALMEVIKControl
             }
             this.menuDisplayName = this.menuNode.GetAttribute("DisplayName");
             this.menuParentName = this.menuNode.GetAttribute("ParentName");
-            this.SelectScale = this.settingManager.QueryDouble("SelectScale", 1.0);     //  '拡大率
-            if (this.SelectScale != 1.0)
+            this.SelectScale = this.settingManager.QueryDouble("SelectScale", ALMEVIKButton.SelectScaleDefault);     //  '拡大率
+            if (this.SelectScale != ALMEVIKButton.SelectScaleDefault)
             {
                 this.scaleType = ALMEVIKButton.BtnScaleType.RIGHTBOTTOM;
             }
@@ -1359,7 +1359,7 @@ namespace AlneTia.ALMEVIKControl
             // text is neither empty nor "false" (case ignored).
             if (node == null || (node != null && string.IsNullOrEmpty(node.InnerText)) || (node != null && !string.IsNullOrEmpty(node.InnerText) && string.Compare(node.InnerText, "false", true) == 0))
             {
-                this.SelectScale = 1.0;
+                this.SelectScale = ALMEVIKButton.SelectScaleDefault;
                 this.scaleType = ALMEVIKButton.BtnScaleType.NONE;
             }
 
@@ -1368,7 +1368,7 @@ namespace AlneTia.ALMEVIKControl
             string useGaze = ALMEVIKUtils.GetApplicationPropertyString("UseGazeInputDevice");
             if (!string.IsNullOrEmpty(useGaze) && string.Compare(useGaze, "true", true) == 0)
             {
-                this.SelectScale = 1.0;
+                this.SelectScale = ALMEVIKButton.SelectScaleDefault;
                 this.scaleType = ALMEVIKButton.BtnScaleType.NONE;
             }
 
@@ -2440,7 +2440,7 @@ namespace AlneTia.ALMEVIKControl
                     }
                     button.TextFont = new Font(button.TextFont.FontFamily, FSize);
                     button.SizedTextFont = new Font(button.SizedTextFont.FontFamily, FSize);
-                    if (button.SelectScale != 1)
+                    if (button.SelectScale != ALMEVIKButton.SelectScaleDefault)
                     {
                         // The enlarged font is the sized font multiplied by SelectScale. Example:
                         // 12 × 1.5 gives 18.
@@ -2523,7 +2523,7 @@ namespace AlneTia.ALMEVIKControl
                             {
                                 this.buttons[col][row].TextFont = testFont;     //'ボタンサイズに納まるフォントだった場合、フォントを更新する。
                                 this.buttons[col][row].SizedTextFont = testFontR;
-                                if (this.buttons[col][row].SelectScale != 1)
+                                if (this.buttons[col][row].SelectScale != ALMEVIKButton.SelectScaleDefault)
                                 {
                                     this.buttons[col][row].ScaleTextFont = new Font(testFontR.Name, (testFontR.Size * (float)this.buttons[col][row].SelectScale), testFontR.Style, testFontR.Unit);
                                 }
