@@ -382,7 +382,7 @@ namespace AlneTia.ALMEVIKControl
 		bool mouseClickMenu = false;
 
 		protected XmlElement popupMenuInfo;
-		private object popupMenuInfoObj;
+		private XmlElement activePopupMenuInfo;
 
 		private System.ComponentModel.IContainer components;
 
@@ -489,7 +489,7 @@ namespace AlneTia.ALMEVIKControl
 			{
 				popupMenuInfo = settingManager.Query("Menu[@Name='decidePopup']");
 			}
-			popupMenuInfoObj = popupMenuInfo;
+			activePopupMenuInfo = popupMenuInfo;
 
 			scaleRatio = settingManager.QueryDouble("ScaleRatio", 1.0);
 
@@ -961,7 +961,7 @@ namespace AlneTia.ALMEVIKControl
 		protected void PopupMenu(Control sender)
 		{
 			this.poppingUp = true;
-			this.popupMenuControl.LoadMenu((XmlElement)this.popupMenuInfoObj);
+			this.popupMenuControl.LoadMenu(this.activePopupMenuInfo);
 			this.popupMenuControl.ShowLayout(sender);
 		}
 
@@ -1302,11 +1302,11 @@ namespace AlneTia.ALMEVIKControl
 		{
 			if (popinfo == null)
 			{
-				popupMenuInfoObj = popupMenuInfo;
+				activePopupMenuInfo = popupMenuInfo;
 			}
 			else
 			{
-				popupMenuInfoObj = popinfo;
+				activePopupMenuInfo = popinfo;
 			}
 		}
 
